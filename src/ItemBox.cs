@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class ItemBox : MonoBehaviour
+{
+    public int itemsMinRare;
+    public int itemsMaxRare;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        // The box exists only to grant one item: it rolls on Start and then destroys itself.
+        Inventory.instance.CreateItem(SearchItem(), itemsMinRare, itemsMaxRare);
+        Destroy(this.gameObject);
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+    [System.Serializable]
+    public class ItemChance
+    {
+        public Item item;
+        public float chance;
+    }
+    public List<ItemChance> itemChances;
+
+    /// <summary>
+    /// Weighted pick: the chance of each entry is its weight divided by the total weight. Returns
+    /// null for an empty list. Because the first bound is exclusive, a roll of exactly 0 matches no
+    /// entry.
+    /// </summary>
+    public Item SearchItem()
+    {
+        Item finalItem = null;
+        float maxPercent = 0;
+        float addRandom = 0;
+        float minPercent = 0;
+        for (int i = 0; i < itemChances.Count; i++)
+        {
+            maxPercent = maxPercent + itemChances[i].chance;
+        }
+        addRandom = Random.Range(0, maxPercent);
+        for (int i = 0; i < itemChances.Count; i++)
+        {
+            if (addRandom > minPercent && addRandom <= minPercent + itemChances[i].chance)
+            {
+                finalItem = itemChances[i].item;
+                break;
+            }
+            minPercent = minPercent + itemChances[i].chance;
+        }
+
+        return finalItem;
+    }
+}
