@@ -184,6 +184,10 @@ public class PlayerStats : MonoBehaviour
         UIController.instance.ChangeEnergyText();
         UIController.instance.ChangeHp(playerChar.hp, playerChar.hpMax);
         UIController.instance.ChangeMana(playerChar.mana, playerChar.manaMax);
+        UIController.instance.ChangeMoney(money);
+        UIController.instance.ChangeCrystal(crystals);
+        UIController.instance.ChangeExp(playerChar.exp, playerChar.expMax);
+        UIController.instance.ChangeLevel(playerChar.level);
 
         Instantiate(Resources.Load("Messages/Info/StartStory"));
         Instantiate(Resources.Load("Messages/Info/NewGame"));
@@ -243,7 +247,7 @@ public class PlayerStats : MonoBehaviour
     /// Grants one reward. Money and exp are doubled while their timers run; other rewards are not.
     /// A save is always requested at the end.
     /// </summary>
-    public void GetPrice(int count, QuestPoint.Price.PriceType priceType, bool isBattle)
+    public void GetPrice(int count, QuestPoint.Price.PriceType priceType, bool isBattle = false)
     {
         switch (priceType)
         {

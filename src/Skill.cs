@@ -1,4 +1,4 @@
-using Battle;
+using static Battle;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -82,7 +82,7 @@ public class Skill : MonoBehaviour
             {
 
                 // A stunned player's cast is ignored and does not start the reload.
-                if(!Battle.Battle.instance.playerBattle.GetStatus(BattleStatus.StatusType.Stun))
+                if(!Battle.instance.playerBattle.GetStatus(BattleStatus.StatusType.Stun))
                 {
                     float cost = manaCost;
                     if (PlayerStats.instance.playerChar.mana >= cost)
@@ -104,7 +104,7 @@ public class Skill : MonoBehaviour
                                 // Statuses are added only when the list is not empty.
                                 if (statuses.Count > 0)
                                 {
-                                    Battle.Battle.instance.AddPlayerStatuses(statuses);
+                                    Battle.instance.AddPlayerStatuses(statuses);
                                 }
                                 break;
 
@@ -112,8 +112,8 @@ public class Skill : MonoBehaviour
                                 // Damage is attack raised by GetPower() percent. With attack 100
                                 // and power 30 it deals 130. The hit point is jittered around the
                                 // enemy sprite.
-                                Battle.Battle.instance.Attack(Battle.Battle.instance.playerBattle,
-                                    Battle.Battle.instance.currBattleEnemy, 
+                                Battle.instance.Attack(Battle.instance.playerBattle,
+                                    Battle.instance.currBattleEnemy, 
                                     PlayerStats.instance.playerChar.attack + 
                                     ((PlayerStats.instance.playerChar.attack *(skillPower + (level - 1)* levelPowering)) / 100f),
                                     UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f,1.5f), Random.Range(-1f,2f)),
@@ -122,7 +122,7 @@ public class Skill : MonoBehaviour
                                 break;
 
                             case SkillActionType.Buff:
-                                Battle.Battle.instance.AddPlayerStatuses(statuses);
+                                Battle.instance.AddPlayerStatuses(statuses);
                                 break;
 
                             // Each "Another" skill is picked out by its name, and a name that
@@ -134,8 +134,8 @@ public class Skill : MonoBehaviour
                                     // manaCost now holds the mana the player had at cast time, so
                                     // damage is 250 for each point spent. With 40 mana it deals
                                     // 10000.
-                                    Battle.Battle.instance.Attack(Battle.Battle.instance.playerBattle,
-                                    Battle.Battle.instance.currBattleEnemy,
+                                    Battle.instance.Attack(Battle.instance.playerBattle,
+                                    Battle.instance.currBattleEnemy,
                                     manaCost * 250,
                                     UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)),
                                     useEffect, statuses, comboAdded, critAdded, ignoreDefence, vampirePercent
@@ -153,9 +153,9 @@ public class Skill : MonoBehaviour
                                 {
                                     // Damage scales with max mana. With attack 100, manaMax 50 and
                                     // power 30 it deals 100 + 250 + 250*0.3 = 425.
-                                    Battle.Battle.instance.Attack(Battle.Battle.instance.playerBattle,
-                                    Battle.Battle.instance.currBattleEnemy,
-                                    PlayerStats.instance.playerChar.attack + (Battle.Battle.instance.playerBattle.currHeroStats.manaMax * 5f) + ((Battle.Battle.instance.playerBattle.currHeroStats.manaMax * 5f) * (skillPower + ((level - 1) * levelPowering))/100f),
+                                    Battle.instance.Attack(Battle.instance.playerBattle,
+                                    Battle.instance.currBattleEnemy,
+                                    PlayerStats.instance.playerChar.attack + (Battle.instance.playerBattle.currHeroStats.manaMax * 5f) + ((Battle.instance.playerBattle.currHeroStats.manaMax * 5f) * (skillPower + ((level - 1) * levelPowering))/100f),
                                     UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)),
                                     useEffect, statuses, comboAdded, critAdded, ignoreDefence, vampirePercent
                                     );
@@ -165,19 +165,19 @@ public class Skill : MonoBehaviour
                                     // When the enemy is at or below 12% of max HP, the hit deals
                                     // its full max HP and always ignores defence. Otherwise it is
                                     // a normal power-scaled hit.
-                                    if (Battle.Battle.instance.currBattleEnemy.currEnemyStats.hp <= Battle.Battle.instance.currBattleEnemy.currEnemyStats.maxHp * 0.12f)
+                                    if (Battle.instance.currBattleEnemy.currEnemyStats.hp <= Battle.instance.currBattleEnemy.currEnemyStats.maxHp * 0.12f)
                                     {
-                                        Battle.Battle.instance.Attack(Battle.Battle.instance.playerBattle,
-                                        Battle.Battle.instance.currBattleEnemy,
-                                        Battle.Battle.instance.currBattleEnemy.currEnemyStats.maxHp,
+                                        Battle.instance.Attack(Battle.instance.playerBattle,
+                                        Battle.instance.currBattleEnemy,
+                                        Battle.instance.currBattleEnemy.currEnemyStats.maxHp,
                                         UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)),
                                         useEffect, statuses, comboAdded, critAdded, true, vampirePercent
                                         );
 
                                     } else
                                     {
-                                        Battle.Battle.instance.Attack(Battle.Battle.instance.playerBattle,
-                                        Battle.Battle.instance.currBattleEnemy,
+                                        Battle.instance.Attack(Battle.instance.playerBattle,
+                                        Battle.instance.currBattleEnemy,
                                         PlayerStats.instance.playerChar.attack + PlayerStats.instance.playerChar.attack * (skillPower + (level - 1) * levelPowering) / 100f,
                                         UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)),
                                         useEffect, statuses, comboAdded, critAdded, ignoreDefence, vampirePercent
@@ -187,8 +187,8 @@ public class Skill : MonoBehaviour
 
                                 if (skillName == "LifeThief")
                                 {
-                                    Battle.Battle.instance.Attack(Battle.Battle.instance.playerBattle,
-                                        Battle.Battle.instance.currBattleEnemy,
+                                    Battle.instance.Attack(Battle.instance.playerBattle,
+                                        Battle.instance.currBattleEnemy,
                                         PlayerStats.instance.playerChar.hpMax * 0.25f,
                                         UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)),
                                         useEffect, statuses, comboAdded, critAdded, ignoreDefence, vampirePercent
@@ -197,9 +197,9 @@ public class Skill : MonoBehaviour
 
                                 if (skillName == "SelfExplosion")
                                 {
-                                    Battle.Battle.instance.Attack(Battle.Battle.instance.playerBattle,
-                                       Battle.Battle.instance.currBattleEnemy,
-                                       PlayerStats.instance.playerChar.attack + (Battle.Battle.instance.currBattleEnemy.turnCount / 100f * Battle.Battle.instance.currBattleEnemy.currEnemyStats.attack * 4f),
+                                    Battle.instance.Attack(Battle.instance.playerBattle,
+                                       Battle.instance.currBattleEnemy,
+                                       PlayerStats.instance.playerChar.attack + (Battle.instance.currBattleEnemy.turnCount / 100f * Battle.instance.currBattleEnemy.currEnemyStats.attack * 4f),
                                        UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)),
                                        useEffect, statuses, comboAdded, critAdded, ignoreDefence, vampirePercent
                                        );
@@ -207,8 +207,8 @@ public class Skill : MonoBehaviour
 
                                 if(skillName == "ComboStrike")
                                 {
-                                    Battle.Battle.instance.Attack(Battle.Battle.instance.playerBattle,
-                                       Battle.Battle.instance.currBattleEnemy,
+                                    Battle.instance.Attack(Battle.instance.playerBattle,
+                                       Battle.instance.currBattleEnemy,
                                        PlayerStats.instance.playerChar.attack + PlayerStats.instance.playerChar.attack * (skillPower + (level - 1) * levelPowering) / 100f,
                                        UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)),
                                        useEffect, statuses, comboAdded, critAdded, ignoreDefence, vampirePercent
@@ -216,28 +216,28 @@ public class Skill : MonoBehaviour
 
                                     // The enemy's turn gauge is pushed back by 30 and clamped at 0
                                     // so it never goes negative.
-                                    Battle.Battle.instance.currBattleEnemy.turnCount -= 30f;
-                                    if(Battle.Battle.instance.currBattleEnemy.turnCount < 0)
+                                    Battle.instance.currBattleEnemy.turnCount -= 30f;
+                                    if(Battle.instance.currBattleEnemy.turnCount < 0)
                                     {
-                                        Battle.Battle.instance.currBattleEnemy.turnCount = 0;
+                                        Battle.instance.currBattleEnemy.turnCount = 0;
                                     }
                                 }
 
                                 if (skillName == "StayAlive")
                                 {
                                     // Allies here are healed with no isDead check.
-                                    for(int i =0; i < Battle.Battle.instance.battleAllies.Count; i++)
+                                    for(int i =0; i < Battle.instance.battleAllies.Count; i++)
                                     {
-                                        Battle.Battle.instance.battleAllies[i].Heal(Battle.Battle.instance.battleAllies[i].currHeroStats.hpMax * 0.35f);
-                                        Battle.Battle.instance.AddTargetStatuses(statuses, Battle.Battle.instance.battleAllies[i]);
+                                        Battle.instance.battleAllies[i].Heal(Battle.instance.battleAllies[i].currHeroStats.hpMax * 0.35f);
+                                        Battle.instance.AddTargetStatuses(statuses, Battle.instance.battleAllies[i]);
                                     }
                                 }
 
                                 if(skillName == "LifeStrike")
                                 {
-                                     Battle.Battle.instance.Attack(Battle.Battle.instance.playerBattle,
-                                       Battle.Battle.instance.currBattleEnemy,
-                                       Battle.Battle.instance.currBattleEnemy.currEnemyStats.maxHp * 0.15f,
+                                     Battle.instance.Attack(Battle.instance.playerBattle,
+                                       Battle.instance.currBattleEnemy,
+                                       Battle.instance.currBattleEnemy.currEnemyStats.maxHp * 0.15f,
                                        UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)),
                                        useEffect, statuses, comboAdded, critAdded, ignoreDefence, vampirePercent
                                        );
@@ -247,10 +247,10 @@ public class Skill : MonoBehaviour
                                 {
                                     // Every enemy is hit, but the effect position always comes
                                     // from the current enemy's sprite.
-                                    for(int i =0; i < Battle.Battle.instance.battleEnemies.Count; i++)
+                                    for(int i =0; i < Battle.instance.battleEnemies.Count; i++)
                                     {
-                                        Battle.Battle.instance.Attack(Battle.Battle.instance.playerBattle,
-                                           Battle.Battle.instance.battleEnemies[i],
+                                        Battle.instance.Attack(Battle.instance.playerBattle,
+                                           Battle.instance.battleEnemies[i],
                                            PlayerStats.instance.playerChar.attack + PlayerStats.instance.playerChar.attack * (skillPower + (level - 1) * levelPowering) / 100f,
                                            UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)),
                                            useEffect, statuses, comboAdded, critAdded, ignoreDefence, vampirePercent
@@ -260,10 +260,10 @@ public class Skill : MonoBehaviour
 
                                 if(skillName == "FireStrike")
                                 {
-                                    for (int i = 0; i < Battle.Battle.instance.battleEnemies.Count; i++)
+                                    for (int i = 0; i < Battle.instance.battleEnemies.Count; i++)
                                     {
-                                        Battle.Battle.instance.Attack(Battle.Battle.instance.playerBattle,
-                                           Battle.Battle.instance.battleEnemies[i],
+                                        Battle.instance.Attack(Battle.instance.playerBattle,
+                                           Battle.instance.battleEnemies[i],
                                            PlayerStats.instance.playerChar.attack + PlayerStats.instance.playerChar.attack * (skillPower + (level - 1) * levelPowering) / 100f,
                                            UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)),
                                            useEffect, statuses, comboAdded, critAdded, ignoreDefence, vampirePercent
@@ -274,10 +274,10 @@ public class Skill : MonoBehaviour
                                 if(skillName == "Absorption")
                                 {
                                     float timeAdded = 0f;
-                                    for (int i = 0; i < Battle.Battle.instance.battleEnemies.Count; i++)
+                                    for (int i = 0; i < Battle.instance.battleEnemies.Count; i++)
                                     {
-                                        Battle.Battle.instance.Attack(Battle.Battle.instance.playerBattle,
-                                           Battle.Battle.instance.battleEnemies[i],
+                                        Battle.instance.Attack(Battle.instance.playerBattle,
+                                           Battle.instance.battleEnemies[i],
                                            PlayerStats.instance.playerChar.attack + PlayerStats.instance.playerChar.attack * (skillPower + (level - 1) * levelPowering) / 100f,
                                            UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)),
                                            useEffect, statuses, comboAdded, critAdded, ignoreDefence, vampirePercent
@@ -285,31 +285,31 @@ public class Skill : MonoBehaviour
 
                                         // Each enemy loses 40 gauge and the player gains 40 for
                                         // each enemy, even when the clamp removes less than 40.
-                                        Battle.Battle.instance.battleEnemies[i].turnCount -= 40f;
+                                        Battle.instance.battleEnemies[i].turnCount -= 40f;
                                         timeAdded += 40f;
 
-                                        if(Battle.Battle.instance.battleEnemies[i].turnCount < 0)
+                                        if(Battle.instance.battleEnemies[i].turnCount < 0)
                                         {
-                                            Battle.Battle.instance.battleEnemies[i].turnCount = 0f;
+                                            Battle.instance.battleEnemies[i].turnCount = 0f;
                                         }
                                     }
 
-                                    Battle.Battle.instance.playerBattle.turnCount += timeAdded;
+                                    Battle.instance.playerBattle.turnCount += timeAdded;
                                 }
 
                                 if(skillName == "JusticeStrike")
                                 {
-                                    for (int i = 0; i < Battle.Battle.instance.battleEnemies.Count; i++)
+                                    for (int i = 0; i < Battle.instance.battleEnemies.Count; i++)
                                     {
-                                        Battle.Battle.instance.Attack(Battle.Battle.instance.playerBattle,
-                                           Battle.Battle.instance.battleEnemies[i],
+                                        Battle.instance.Attack(Battle.instance.playerBattle,
+                                           Battle.instance.battleEnemies[i],
                                            PlayerStats.instance.playerChar.attack + PlayerStats.instance.playerChar.attack * (skillPower + (level - 1) * levelPowering) / 100f,
                                            UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)),
                                            useEffect, statuses, comboAdded, critAdded, ignoreDefence, vampirePercent
                                            );
 
                                         // The gauge of every enemy hit is fully reset.
-                                        Battle.Battle.instance.battleEnemies[i].turnCount = 0f;
+                                        Battle.instance.battleEnemies[i].turnCount = 0f;
 
                                     }
 
@@ -323,53 +323,53 @@ public class Skill : MonoBehaviour
                                     // one removed heals every ally 5% of max HP, so 3 removed give
                                     // 15%.
                                     int tmpStatus = 0;
-                                    for(int i =0; i < Battle.Battle.instance.battleAllies.Count; i++)
+                                    for(int i =0; i < Battle.instance.battleAllies.Count; i++)
                                     {
-                                        for(int j = 0; j < Battle.Battle.instance.battleAllies[i].statuses.Count; j++)
+                                        for(int j = 0; j < Battle.instance.battleAllies[i].statuses.Count; j++)
                                         {
-                                            if(Battle.Battle.instance.battleAllies[i].statuses[j].negative)
+                                            if(Battle.instance.battleAllies[i].statuses[j].negative)
                                             {
                                                 tmpStatus++;
-                                                Battle.Battle.instance.battleAllies[i].statuses[j].lifeTime = 0f;
+                                                Battle.instance.battleAllies[i].statuses[j].lifeTime = 0f;
                                             }
                                         }
                                     }
 
-                                    for (int k = 0; k < Battle.Battle.instance.battleAllies.Count; k++)
+                                    for (int k = 0; k < Battle.instance.battleAllies.Count; k++)
                                     {
-                                        Battle.Battle.instance.battleAllies[k].Heal(Battle.Battle.instance.battleAllies[k].currHeroStats.hpMax * 0.05f * tmpStatus);
+                                        Battle.instance.battleAllies[k].Heal(Battle.instance.battleAllies[k].currHeroStats.hpMax * 0.05f * tmpStatus);
                                     }
                                     
                                 }
 
                                 if(skillName == "MassHeal")
                                 {
-                                    for (int i = 0; i < Battle.Battle.instance.battleAllies.Count; i++)
+                                    for (int i = 0; i < Battle.instance.battleAllies.Count; i++)
                                     {
-                                        Battle.Battle.instance.battleAllies[i].Heal(Battle.Battle.instance.battleAllies[i].currHeroStats.hpMax * 0.25f);
-                                        Battle.Battle.instance.AddTargetStatuses(statuses, Battle.Battle.instance.battleAllies[i]);
+                                        Battle.instance.battleAllies[i].Heal(Battle.instance.battleAllies[i].currHeroStats.hpMax * 0.25f);
+                                        Battle.instance.AddTargetStatuses(statuses, Battle.instance.battleAllies[i]);
                                     }
                                 }
 
                                 if (skillName == "Balance")
                                 {
-                                    for(int i =0; i < Battle.Battle.instance.battleEnemies.Count; i++)
+                                    for(int i =0; i < Battle.instance.battleEnemies.Count; i++)
                                     {
                                         int count = 0;
                                         // Each positive enemy status is ended, and for each one
                                         // the skill's whole status list is applied once to that
                                         // enemy.
-                                        for (int j=0; j < Battle.Battle.instance.battleEnemies[i].statuses.Count; j++)
+                                        for (int j=0; j < Battle.instance.battleEnemies[i].statuses.Count; j++)
                                         {
-                                            if(!Battle.Battle.instance.battleEnemies[i].statuses[j].negative)
+                                            if(!Battle.instance.battleEnemies[i].statuses[j].negative)
                                             {
-                                                Battle.Battle.instance.battleEnemies[i].statuses[j].lifeTime = 0f;
+                                                Battle.instance.battleEnemies[i].statuses[j].lifeTime = 0f;
                                                 count++;
                                             }
                                         }
                                         for(int j =0; j < count; j++)
                                         {
-                                            Battle.Battle.instance.AddTargetStatuses(statuses, Battle.Battle.instance.battleEnemies[i]);
+                                            Battle.instance.AddTargetStatuses(statuses, Battle.instance.battleEnemies[i]);
                                         }
                                     }
                                 }
@@ -387,37 +387,37 @@ public class Skill : MonoBehaviour
                 switch (skillName)
                 {
                     case "Rescurrection":
-                        Battle.Battle.instance.playerBattle.Heal(Battle.Battle.instance.playerBattle.currHeroStats.hpMax);
-                        Battle.Battle.instance.AddPlayerStatuses(statuses);
+                        Battle.instance.playerBattle.Heal(Battle.instance.playerBattle.currHeroStats.hpMax);
+                        Battle.instance.AddPlayerStatuses(statuses);
                         break;
 
                     case "SilentAttack":
-                        Battle.Battle.instance.AddPlayerStatuses(statuses);
+                        Battle.instance.AddPlayerStatuses(statuses);
                     break;
 
                     case "LastHero":
-                        Battle.Battle.instance.AddPlayerStatuses(statuses);
+                        Battle.instance.AddPlayerStatuses(statuses);
                     break;
 
                     case "DontDie":
-                        Battle.Battle.instance.AddPlayerStatuses(statuses);
+                        Battle.instance.AddPlayerStatuses(statuses);
                     break;
 
                     case "HeroRage":
                         // A direct gauge boost with no status applied.
-                        Battle.Battle.instance.playerBattle.turnCount += 40f;
+                        Battle.instance.playerBattle.turnCount += 40f;
                     break;
 
                     case "Irrepressibility":
-                        Battle.Battle.instance.AddPlayerStatuses(statuses);
+                        Battle.instance.AddPlayerStatuses(statuses);
                         break;
 
                     case "StrikeSeries":
-                        Battle.Battle.instance.playerBattle.turnCount += 10f;
+                        Battle.instance.playerBattle.turnCount += 10f;
                         break;
 
                     case "VictoryForce":
-                        Battle.Battle.instance.playerBattle.Heal(Battle.Battle.instance.playerBattle.currHeroStats.hpMax * 0.25f);
+                        Battle.instance.playerBattle.Heal(Battle.instance.playerBattle.currHeroStats.hpMax * 0.25f);
                         break;
                 }
                 StartCoroutine(ReloadSkill());
@@ -440,123 +440,123 @@ public class Skill : MonoBehaviour
                 switch (skillName)
                     {
                     case "MassHeal":
-                        for(int i =0; i < Battle.Battle.instance.battleAllies.Count; i++)
+                        for(int i =0; i < Battle.instance.battleAllies.Count; i++)
                         {
-                            if (!Battle.Battle.instance.battleAllies[i].isDead)
+                            if (!Battle.instance.battleAllies[i].isDead)
                             {
-                                Battle.Battle.instance.battleAllies[i].Heal(Battle.Battle.instance.battleAllies[i].currHeroStats.hpMax * 0.15f);
+                                Battle.instance.battleAllies[i].Heal(Battle.instance.battleAllies[i].currHeroStats.hpMax * 0.15f);
                             }
                         }
                         break;
                     case "MassExplosion":
-                        for (int i = 0; i < Battle.Battle.instance.battleEnemies.Count; i++)
+                        for (int i = 0; i < Battle.instance.battleEnemies.Count; i++)
                         {
-                            if (!Battle.Battle.instance.battleEnemies[i].isDead)
+                            if (!Battle.instance.battleEnemies[i].isDead)
                             {
                                 // Area hits pass Vector3.zero as the effect position, unlike
                                 // single-target hits.
-                                Battle.Battle.instance.Attack(currBattleHero, Battle.Battle.instance.battleEnemies[i], currBattleHero.GetAttack() * 3f, Vector3.zero, useEffect, statuses);
+                                Battle.instance.Attack(currBattleHero, Battle.instance.battleEnemies[i], currBattleHero.GetAttack() * 3f, Vector3.zero, useEffect, statuses);
                             }
                         }
                         break;
                     case "MassDefence":
-                        for(int  i= 0;i < Battle.Battle.instance.battleAllies.Count; i++)
+                        for(int  i= 0;i < Battle.instance.battleAllies.Count; i++)
                         {
-                            if (!Battle.Battle.instance.battleAllies[i].isDead)
+                            if (!Battle.instance.battleAllies[i].isDead)
                             {
-                                Battle.Battle.instance.battleAllies[i].Heal(Battle.Battle.instance.battleAllies[i].currHeroStats.hpMax * 0.1f);
-                                Battle.Battle.instance.AddTargetStatuses(statuses, Battle.Battle.instance.battleAllies[i]);
+                                Battle.instance.battleAllies[i].Heal(Battle.instance.battleAllies[i].currHeroStats.hpMax * 0.1f);
+                                Battle.instance.AddTargetStatuses(statuses, Battle.instance.battleAllies[i]);
                             }
                         }
                         break;
                     case "KnifeHit":
                         // The hit ignores defence and has a vampire percent of 40.
-                        Battle.Battle.instance.Attack(currBattleHero, Battle.Battle.instance.currBattleEnemy, currBattleHero.GetAttack() * 2f, UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)), useEffect, statuses, 0, 0f, true, 40f);
+                        Battle.instance.Attack(currBattleHero, Battle.instance.currBattleEnemy, currBattleHero.GetAttack() * 2f, UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)), useEffect, statuses, 0, 0f, true, 40f);
                         break;
                     case "AxeDestroy":
-                        for (int i = 0; i < Battle.Battle.instance.battleEnemies.Count; i++)
+                        for (int i = 0; i < Battle.instance.battleEnemies.Count; i++)
                         {
-                            if (!Battle.Battle.instance.battleEnemies[i].isDead)
+                            if (!Battle.instance.battleEnemies[i].isDead)
                             {
-                                Battle.Battle.instance.Attack(currBattleHero, Battle.Battle.instance.battleEnemies[i], currBattleHero.GetAttack() * 2f, Vector3.zero, useEffect, statuses);
+                                Battle.instance.Attack(currBattleHero, Battle.instance.battleEnemies[i], currBattleHero.GetAttack() * 2f, Vector3.zero, useEffect, statuses);
                             }
                         }
                         break;
                     case "KatanaMaster":
-                        for (int i = 0; i < Battle.Battle.instance.battleEnemies.Count; i++)
+                        for (int i = 0; i < Battle.instance.battleEnemies.Count; i++)
                         {
-                            if (!Battle.Battle.instance.battleEnemies[i].isDead)
+                            if (!Battle.instance.battleEnemies[i].isDead)
                             {
-                                Battle.Battle.instance.Attack(currBattleHero, Battle.Battle.instance.battleEnemies[i], currBattleHero.GetAttack() * 3f, Vector3.zero, useEffect, statuses, 0, 0f, false, 25f);
+                                Battle.instance.Attack(currBattleHero, Battle.instance.battleEnemies[i], currBattleHero.GetAttack() * 3f, Vector3.zero, useEffect, statuses, 0, 0f, false, 25f);
                             }
                         }
                         break;
                     case "MassBan":
-                        for (int i = 0; i < Battle.Battle.instance.battleEnemies.Count; i++)
+                        for (int i = 0; i < Battle.instance.battleEnemies.Count; i++)
                         {
-                            if (!Battle.Battle.instance.battleEnemies[i].isDead)
+                            if (!Battle.instance.battleEnemies[i].isDead)
                             {
-                                Battle.Battle.instance.Attack(currBattleHero, Battle.Battle.instance.battleEnemies[i], currBattleHero.GetAttack(), Vector3.zero, useEffect, statuses);
+                                Battle.instance.Attack(currBattleHero, Battle.instance.battleEnemies[i], currBattleHero.GetAttack(), Vector3.zero, useEffect, statuses);
                             }
                         }
                         break;
                     case "MassSpeed":
-                        for(int i =0; i < Battle.Battle.instance.battleAllies.Count; i++)
+                        for(int i =0; i < Battle.instance.battleAllies.Count; i++)
                         {
-                            if (!Battle.Battle.instance.battleAllies[i].isDead)
+                            if (!Battle.instance.battleAllies[i].isDead)
                             {
-                                Battle.Battle.instance.battleAllies[i].turnCount += 30f;
-                                Battle.Battle.instance.AddTargetStatuses(statuses, Battle.Battle.instance.battleAllies[i]);
+                                Battle.instance.battleAllies[i].turnCount += 30f;
+                                Battle.instance.AddTargetStatuses(statuses, Battle.instance.battleAllies[i]);
                             }
                         }
 
                         break;
                     case "WhipStrike":
-                        Battle.Battle.instance.Attack(currBattleHero, Battle.Battle.instance.currBattleEnemy, currBattleHero.GetAttack() * 2f, UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)), useEffect, statuses, 0, 0f, false, 0f);
+                        Battle.instance.Attack(currBattleHero, Battle.instance.currBattleEnemy, currBattleHero.GetAttack() * 2f, UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)), useEffect, statuses, 0, 0f, false, 0f);
                         // After the hit, the current enemy's gauge is wiped.
-                        Battle.Battle.instance.currBattleEnemy.turnCount = 0;
+                        Battle.instance.currBattleEnemy.turnCount = 0;
                         break;
                     case "MassGreenHeal":
-                        for (int i = 0; i < Battle.Battle.instance.battleAllies.Count; i++)
+                        for (int i = 0; i < Battle.instance.battleAllies.Count; i++)
                         {
-                            if (!Battle.Battle.instance.battleAllies[i].isDead)
+                            if (!Battle.instance.battleAllies[i].isDead)
                             {
                                 // The heal is based on the caster's max HP, not on each ally's
                                 // own.
-                                Battle.Battle.instance.battleAllies[i].Heal(currBattleHero.currHeroStats.hpMax * 0.3f);
+                                Battle.instance.battleAllies[i].Heal(currBattleHero.currHeroStats.hpMax * 0.3f);
                             }
                         }
                         break;
                     case "MassAttackBuff":
-                        for (int i = 0; i < Battle.Battle.instance.battleAllies.Count; i++)
+                        for (int i = 0; i < Battle.instance.battleAllies.Count; i++)
                         {
-                            if (!Battle.Battle.instance.battleAllies[i].isDead)
+                            if (!Battle.instance.battleAllies[i].isDead)
                             {
-                                Battle.Battle.instance.battleAllies[i].Heal(Battle.Battle.instance.battleAllies[i].currHeroStats.hpMax * 0.25f);
-                                Battle.Battle.instance.AddTargetStatuses(statuses, Battle.Battle.instance.battleAllies[i]);
+                                Battle.instance.battleAllies[i].Heal(Battle.instance.battleAllies[i].currHeroStats.hpMax * 0.25f);
+                                Battle.instance.AddTargetStatuses(statuses, Battle.instance.battleAllies[i]);
                             }
                         }
 
                         break;
                     case "PowerAttack":
-                        Battle.Battle.instance.Attack(currBattleHero, Battle.Battle.instance.currBattleEnemy, currBattleHero.GetAttack() * 2f, UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)), useEffect, statuses, 0, 0f, false, 0f);
+                        Battle.instance.Attack(currBattleHero, Battle.instance.currBattleEnemy, currBattleHero.GetAttack() * 2f, UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)), useEffect, statuses, 0, 0f, false, 0f);
                         break;
                     case "PoisonStrike":
-                        Battle.Battle.instance.Attack(currBattleHero, Battle.Battle.instance.currBattleEnemy, currBattleHero.GetAttack() * 2f, UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)), useEffect, statuses, 0, 0f, false, 0f);
+                        Battle.instance.Attack(currBattleHero, Battle.instance.currBattleEnemy, currBattleHero.GetAttack() * 2f, UIController.instance.enemySprite.rectTransform.position + new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1f, 2f)), useEffect, statuses, 0, 0f, false, 0f);
                         break;
                     case "MassRemuval":
-                        for (int i = 0; i < Battle.Battle.instance.battleAllies.Count; i++)
+                        for (int i = 0; i < Battle.instance.battleAllies.Count; i++)
                         {
-                            if (!Battle.Battle.instance.battleAllies[i].isDead)
+                            if (!Battle.instance.battleAllies[i].isDead)
                             {
-                                for(int j = 0; j < Battle.Battle.instance.battleAllies[i].statuses.Count; j++)
+                                for(int j = 0; j < Battle.instance.battleAllies[i].statuses.Count; j++)
                                 {
-                                    if (Battle.Battle.instance.battleAllies[i].statuses[j].negative)
+                                    if (Battle.instance.battleAllies[i].statuses[j].negative)
                                     {
-                                        Battle.Battle.instance.battleAllies[i].statuses[j].lifeTime = 0f;
+                                        Battle.instance.battleAllies[i].statuses[j].lifeTime = 0f;
                                     }
                                 }
-                                Battle.Battle.instance.AddTargetStatuses(statuses, Battle.Battle.instance.battleAllies[i]);
+                                Battle.instance.AddTargetStatuses(statuses, Battle.instance.battleAllies[i]);
                             }
                         }
 
@@ -610,7 +610,7 @@ public class Skill : MonoBehaviour
         // turns.
         Time.timeScale = 0.01f;
         PlayerStats.instance.GetComponent<ColorCorrectionCurves>().enabled = true;
-        Battle.Battle.instance.playerBattle.turnCount += 1000f;
+        Battle.instance.playerBattle.turnCount += 1000f;
 
         // Invoke runs on scaled time, so at 0.01 scale the 0.05 delay lasts about 5 real seconds.
         Invoke("TimeContinue", 0.05f);
@@ -633,84 +633,84 @@ public class Skill : MonoBehaviour
         switch (skillName)
         {
            case "StrikeAll":
-                for(int i =0; i < Battle.Battle.instance.battleAllies.Count; i++)
+                for(int i =0; i < Battle.instance.battleAllies.Count; i++)
                 {
-                    if (!Battle.Battle.instance.battleAllies[i].isDead)
+                    if (!Battle.instance.battleAllies[i].isDead)
                     {
-                        Battle.Battle.instance.Attack(user, Battle.Battle.instance.battleAllies[i], user.GetAttack(), Vector3.zero, useEffect, statuses);
+                        Battle.instance.Attack(user, Battle.instance.battleAllies[i], user.GetAttack(), Vector3.zero, useEffect, statuses);
                     }
                 }
                 break;
 
             case "BloodStrike":
                 BattleHero tmpHero = null;
-                for (int i = 0; i < Battle.Battle.instance.battleAllies.Count; i++)
+                for (int i = 0; i < Battle.instance.battleAllies.Count; i++)
                 {
                     // The first living ally that is not the player is preferred, and FindTarget is
                     // used when none is found.
-                    if (!Battle.Battle.instance.battleAllies[i].isDead && Battle.Battle.instance.battleAllies[i] != Battle.Battle.instance.playerBattle)
+                    if (!Battle.instance.battleAllies[i].isDead && Battle.instance.battleAllies[i] != Battle.instance.playerBattle)
                     {
-                        tmpHero = Battle.Battle.instance.battleAllies[i];
+                        tmpHero = Battle.instance.battleAllies[i];
                         break;
                     }
                 }
 
                 if(tmpHero == null)
                 {
-                    tmpHero = Battle.Battle.instance.FindTarget();
+                    tmpHero = Battle.instance.FindTarget(false);
                 }
 
                 // This hit has 30 crit, ignores defence and has a vampire percent of 100.
-                Battle.Battle.instance.Attack(user, tmpHero, user.GetAttack() * 2.5f, Vector3.zero, useEffect, statuses, 0, 30f, true, 100f);
+                Battle.instance.Attack(user, tmpHero, user.GetAttack() * 2.5f, Vector3.zero, useEffect, statuses, 0, 30f, true, 100f);
 
                 break;
 
             case "StunAll":
-                for(int i =0; i<Battle.Battle.instance.battleAllies.Count; i++)
+                for(int i =0; i<Battle.instance.battleAllies.Count; i++)
                 {
-                    if (!Battle.Battle.instance.battleAllies[i].isDead)
+                    if (!Battle.instance.battleAllies[i].isDead)
                     {
-                        Battle.Battle.instance.Attack(user, Battle.Battle.instance.battleAllies[i], user.GetAttack(), Vector3.zero, useEffect, statuses);
+                        Battle.instance.Attack(user, Battle.instance.battleAllies[i], user.GetAttack(), Vector3.zero, useEffect, statuses);
                     }
                 }
                 break;
 
             case "TargetStun":
                 BattleHero tmpHero1 = null;
-                for (int i = 0; i < Battle.Battle.instance.battleAllies.Count; i++)
+                for (int i = 0; i < Battle.instance.battleAllies.Count; i++)
                 {
-                    if (!Battle.Battle.instance.battleAllies[i].isDead && Battle.Battle.instance.battleAllies[i] != Battle.Battle.instance.playerBattle)
+                    if (!Battle.instance.battleAllies[i].isDead && Battle.instance.battleAllies[i] != Battle.instance.playerBattle)
                     {
-                        tmpHero1 = Battle.Battle.instance.battleAllies[i];
+                        tmpHero1 = Battle.instance.battleAllies[i];
                         break;
                     }
                 }
 
                 if (tmpHero1 == null)
                 {
-                    tmpHero1 = Battle.Battle.instance.FindTarget();
+                    tmpHero1 = Battle.instance.FindTarget(false);
                 }
-                Battle.Battle.instance.Attack(user, tmpHero1, user.GetAttack() * 2f, Vector3.zero, useEffect, statuses);
+                Battle.instance.Attack(user, tmpHero1, user.GetAttack() * 2f, Vector3.zero, useEffect, statuses);
                 break;
 
             case "HealAll":
-                for(int i =0; i < Battle.Battle.instance.battleEnemies.Count; i++)
+                for(int i =0; i < Battle.instance.battleEnemies.Count; i++)
                 {
-                    if (!Battle.Battle.instance.battleEnemies[i].isDead)
+                    if (!Battle.instance.battleEnemies[i].isDead)
                     {
-                        Battle.Battle.instance.battleEnemies[i].Heal(Battle.Battle.instance.battleEnemies[i].currEnemyStats.maxHp * 0.3f);
-                        Battle.Battle.instance.AddTargetStatuses(statuses, Battle.Battle.instance.battleEnemies[i]);
+                        Battle.instance.battleEnemies[i].Heal(Battle.instance.battleEnemies[i].currEnemyStats.maxHp * 0.3f);
+                        Battle.instance.AddTargetStatuses(statuses, Battle.instance.battleEnemies[i]);
                         // The effect spawns at each healed enemy's own UI position.
-                        Instantiate(useEffect, Battle.Battle.instance.battleEnemies[i].currUI.GetComponent<RectTransform>().position, Quaternion.identity);
+                        Instantiate(useEffect, Battle.instance.battleEnemies[i].currUI.GetComponent<RectTransform>().position, Quaternion.identity);
                     }
                 }
                 break;
             case "BuffAll":
-                for(int i = 0; i < Battle.Battle.instance.battleEnemies.Count; i++)
+                for(int i = 0; i < Battle.instance.battleEnemies.Count; i++)
                 {
-                    if (!Battle.Battle.instance.battleEnemies[i].isDead)
+                    if (!Battle.instance.battleEnemies[i].isDead)
                     {
-                        Battle.Battle.instance.AddTargetStatuses(statuses, Battle.Battle.instance.battleEnemies[i]);
+                        Battle.instance.AddTargetStatuses(statuses, Battle.instance.battleEnemies[i]);
                     }
                 }
                 break;

@@ -208,7 +208,7 @@ public class StoryMission : MonoBehaviour
             {
                 rewardsFirst[i].priceCount = 50 + (25 * level);
             }
-            if (rewardsFirst[i].priceType == QuestPoint.Price.PriceType.Gold)
+            if (rewardsFirst[i].priceType == QuestPoint.Price.PriceType.Money)
             {
                 rewardsFirst[i].priceCount = 25 + (15 * level);
             }
@@ -224,7 +224,7 @@ public class StoryMission : MonoBehaviour
             {
                 rewards[i].priceCount = 50 + (15 * level);
             }
-            if (rewards[i].priceType == QuestPoint.Price.PriceType.Gold)
+            if (rewards[i].priceType == QuestPoint.Price.PriceType.Money)
             {
                 rewards[i].priceCount = 25 + (10 * level);
             }
