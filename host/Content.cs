@@ -59,20 +59,22 @@ public static class Content
         enemies.Add(EnemyPrefab("Slime", 30, 4, 6, 70, new[] { "Зелёный", "Синий" }, "Слизень", "TargetStun", Status(Status.Stun, 1, true)));
         enemies.Add(EnemyPrefab("Bandit", 45, 6, 9, 90, new[] { "Злой", "Хитрый" }, "Бандит", "StrikeAll", Status(Status.Poison, 3, true, 60), Status(Status.UnHeal, 2, true, 40)));
 
-        // Items of every tier, Items/Level<tech * 5 - 5>/<prefabName>, and a box for each level band.
+        // Items of every tier, Items/Level<tech * 5 - 5>/<prefabName>, and a box for each level band
+        // (box n holds tier n, box 0 the first tier as well).
+        List<List<Item>> tiers = new List<List<Item>>();
         for (int tech = 1; tech <= 11; tech++)
         {
-            List<Item> tier = new List<Item>
+            tiers.Add(new List<Item>
             {
                 ItemPrefab("Sword", Item.ItemType.Weapon, tech, Item.Stat.StatName.Attack, false),
                 ItemPrefab("Armor", Item.ItemType.Armor, tech, Item.Stat.StatName.Defence, false),
                 ItemPrefab("Ring", Item.ItemType.Accessory, tech, Item.Stat.StatName.Hp, true)
-            };
-            if (tech == 1)
-            {
-                firstItems = tier;
-            }
-            itemBoxes.Add(ItemBoxPrefab("ItemBox" + tech, tier, 0, 1));
+            });
+        }
+        firstItems = tiers[0];
+        for (int band = 0; band <= 11; band++)
+        {
+            itemBoxes.Add(ItemBoxPrefab("ItemBox" + band, tiers[System.Math.Max(band, 1) - 1], 0, 1));
         }
         topBox = ItemBoxPrefab("TopBox", firstItems, 3, 5);
 
@@ -332,7 +334,7 @@ public static class Content
 
         Mission.MissionCategory story = Mission.MissionCategory.Story;
         Mission kills = MissionPrefab(story, "StoryKills", Mission.MissionType.Kill, 5, "Победите 5 врагов", Price(PriceType.Crystals, 10), 200);
-        MissionPrefab(story, "StoryFirstWin", Mission.MissionType.Unique, 1, "Пройдите первую миссию", Price(PriceType.Money, 1000), 150, "CompliteM1", kills);
+        MissionPrefab(story, "StoryNextMission", Mission.MissionType.Unique, 1, "Пройдите вторую миссию главы", Price(PriceType.Money, 1000), 150, "CompliteM2", kills);
 
         Mission.MissionCategory contract = Mission.MissionCategory.Contract;
         MissionBox box = Add<MissionBox>(Prefab("ContractBox"));

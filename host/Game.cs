@@ -98,14 +98,18 @@ public static class Game
         }
         Component target = targets[index];
         string[] args = words.Skip(2).ToArray();
-        foreach (MethodInfo method in type.GetMethods().Where(m => m.Name == words[1] && m.GetParameters().Length == args.Length))
+        foreach (MethodInfo method in type.GetMethods().Where(m => m.Name == words[1]
+            && m.GetParameters().Count(p => p.ParameterType != typeof(PointerEventData)) == args.Length))
         {
-            object[] values = new object[args.Length];
+            ParameterInfo[] parameters = method.GetParameters();
+            object[] values = new object[parameters.Length];
             List<Toggle> toggles = new List<Toggle>();
             bool parsed = true;
-            for (int i = 0; i < args.Length && parsed; i++)
+            for (int i = 0, a = 0; i < parameters.Length && parsed; i++)
             {
-                parsed = TryParse(args[i], method.GetParameters()[i].ParameterType, toggles, out values[i]);
+                parsed = parameters[i].ParameterType == typeof(PointerEventData)
+                    ? (values[i] = new PointerEventData()) != null
+                    : TryParse(args[a++], parameters[i].ParameterType, toggles, out values[i]);
             }
             if (parsed)
             {
@@ -138,10 +142,6 @@ public static class Game
         else if (type.IsEnum && Enum.TryParse(type, text, true, out object e) && Enum.IsDefined(type, e))
         {
             value = e;
-        }
-        else if (type == typeof(PointerEventData))
-        {
-            value = new PointerEventData();
         }
         else if (typeof(UnityEngine.Object).IsAssignableFrom(type))
         {

@@ -83,6 +83,8 @@ public static class Scene
         TutorialController tutorials = Blank(Add<TutorialController>(Obj("TutorialController")));
         tutorials.tutorialPhases = new[] { "MapInfo", "AllyTutorial", "UseBattleAlly", "BattleTutorial", "BattleTutorialWithAlly" }
             .Select(id => new TutorialController.TutorialPhase { tutorialID = id, images = Arts(id, 2) }).ToList();
+        Wire(Child<Button>(tutorials.tutorialObj, "nextSlide"), tutorials, "ShowNextImage");
+        Wire(Child<Button>(tutorials.tutorialObj, "closeTutorial"), tutorials, "CloseTutorial");
 
         AssistentUI assistent = Add<AssistentUI>(Obj("AssistentUI"));
         assistent.assistentImages = Enum.GetValues(typeof(AssistentUI.AssistentImage.ImageName)).Cast<AssistentUI.AssistentImage.ImageName>()
@@ -97,6 +99,7 @@ public static class Scene
         newAlly.rareColors = List(6, i => new Color(1, 1 - i * 0.2f, 0));
         newAlly.rareText = new List<string> { "C", "B", "A", "S", "SS", "SSS" };
         Blank(newAlly);
+        Wire(Add<Button>(newAlly.closeButton), newAlly, "Close");
 
         ItemWindowUI itemWindow = Add<ItemWindowUI>(Obj("ItemWindowUI"));
         GameObject content = Obj("Content", itemWindow.gameObject, false);
@@ -139,6 +142,10 @@ public static class Scene
         ui.foodAncor.SetParent(ui.evolutionWindow.transform);
         Label(ui.gameObject, "MapTitle", "mapTitle");
         Label(ui.pauseWindow, "PauseTitle", "pauseTitle");
+        foreach (string method in new[] { "ClosePauseMenu", "ChangeMusic", "ChangeEffects", "ChangeLanguage", "OpenVk" })
+        {
+            Wire(Child<Button>(ui.pauseWindow, method), ui, method);
+        }
         Label(ui.questControlPanel, "QuestTitle", "questTitle");
         return ui;
     }
@@ -210,7 +217,7 @@ public static class Scene
         StoryPart first = Add<StoryPart>(Obj("Chapter1", story.gameObject, false));
         first.storyPartID = "Chapter1";
         first.storyName = "Глава 1";
-        AddStoryMission(first, "M1", 1, 2, new List<Enemy> { Content.enemies[0] }, Content.chapterOneEnd, Content.missions["StoryFirstWin"]);
+        AddStoryMission(first, "M1", 1, 2, new List<Enemy> { Content.enemies[0] }, Content.chapterOneEnd, Content.missions["StoryNextMission"]);
         AddStoryMission(first, "M2", 2, 3, new List<Enemy> { Content.enemies[1] }, Content.chapterOneEnd, null);
         StoryPart second = Add<StoryPart>(Obj("Chapter2", story.gameObject, false));
         second.storyPartID = "Chapter2";
@@ -298,7 +305,7 @@ public static class Scene
         {
             Goods("itemSimple", money, 1000, item, "Simple"),
             Goods("itemLegendary", crystal, 100, item, "Legendary"),
-            Goods("allySimple", money, 5000, ally, "Simple"),
+            Goods("allySimple", money, 1000, ally, "Simple"),
             Goods("allyNormal", crystal, 200, ally, "Normal"),
             Goods("allyLegendary", another, 1, ally, "Normal", 0, "LegendaryDna"),
             Goods("expChip", money, 500, currency, "ExpChip", 1),

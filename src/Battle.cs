@@ -493,8 +493,7 @@ public class Battle : MonoBehaviour
 
             float critModify = attacker.GetCritModify(addedCrit);
             bool isCrit = false;
-            // A crit only shows in the floating text. critModify is never multiplied into
-            // damageCount.
+            damageCount *= critModify;
             if (critModify > 1) { isCrit = true; }
 
             // The passive check runs for every attacker, including enemies, and a ready

@@ -660,9 +660,7 @@ public class PlayerStats : MonoBehaviour
             {
                 delAlly.UnEquipItem(delAlly.weapon);
             }
-            // This loop assumes UnEquipItem does not shrink additionalItems while it runs; if it
-            // does, items are skipped.
-            for (int i = 0; i < delAlly.additionalItems.Count; i++)
+            for (int i = delAlly.additionalItems.Count - 1; i >= 0; i--)
             {
                 delAlly.UnEquipItem(delAlly.additionalItems[i]);
             }

@@ -178,6 +178,19 @@ public class SkillWindowUI : MonoBehaviour
     public void OpenSkillUpgradeWindow(SkillUnlockBox currSkillBox)
     {
         upgradeWindow.SetActive(true);
+        Skill skill = currSkillBox.currSkill;
+        skillIcon.sprite = skill.skillIcon;
+        upgradeInfo.text = skill.skillInfoName + " lvl" + skill.level + "\n" + skill.skillInfo;
+        // The cost list is indexed by the skill's level; past its end there is nothing to pay.
+        if (skill.level < currSkillBox.costList.Count)
+        {
+            currencyIcon.sprite = currSkillBox.costList[skill.level].costIcon;
+            upgradeCost.text = currSkillBox.costList[skill.level].cost.ToString();
+        }
+        else
+        {
+            upgradeCost.text = "";
+        }
     }
 
     public void CloseUpgradeWindow()

@@ -64,7 +64,7 @@ namespace UnityEngine
             return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(type);
         }
 
-        /// <summary>A loaded scene never holds a null list or [Serializable] class field.</summary>
+        /// <summary>A loaded scene never holds a null string, list or [Serializable] class field.</summary>
         internal static void FillDefaults(object target, int depth)
         {
             foreach (FieldInfo f in Fields(target.GetType()))
@@ -85,8 +85,12 @@ namespace UnityEngine
             }
         }
 
-        private static object NewDefault(Type type, int depth)
+        internal static object NewDefault(Type type, int depth)
         {
+            if (type == typeof(string))
+            {
+                return "";
+            }
             if (IsList(type))
             {
                 return Activator.CreateInstance(type);
@@ -271,6 +275,7 @@ namespace UnityEngine
                 JsonProperty property = base.CreateProperty(member, memberSerialization);
                 property.Readable = true;
                 property.Writable = true;
+                property.ValueProvider = new DefaultValue(property.ValueProvider, property.PropertyType);
                 return property;
             }
 
@@ -280,6 +285,29 @@ namespace UnityEngine
                 contract.OverrideCreator = args => Serialization.Create(objectType);
                 contract.CreatorParameters.Clear();
                 return contract;
+            }
+        }
+
+        /// <summary>Like Unity, a null string, list or [Serializable] class is written as an empty one.</summary>
+        private class DefaultValue : IValueProvider
+        {
+            private readonly IValueProvider inner;
+            private readonly Type type;
+
+            public DefaultValue(IValueProvider inner, Type type)
+            {
+                this.inner = inner;
+                this.type = type;
+            }
+
+            public object GetValue(object target)
+            {
+                return inner.GetValue(target) ?? Serialization.NewDefault(type, 0);
+            }
+
+            public void SetValue(object target, object value)
+            {
+                inner.SetValue(target, value);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -39,5 +40,39 @@ public class Play
         return this;
     }
 
+    /// <summary>Clicks through the assistant's messages until it closes.</summary>
+    public Play SkipAssistant()
+    {
+        for (int i = 0; i < 20 && AssistentUI.instance.messages.Count > 0; i++)
+        {
+            Do("AssistentUI SkipMessage").Wait(0.5f);
+        }
+        return Wait(0.5f);
+    }
+
+    /// <summary>Spawns map points as the quest controller does until one of the type is there.</summary>
+    public QuestPoint Point(QuestPoint.PointType type)
+    {
+        for (int i = 0; i < 200; i++)
+        {
+            QuestPoint found = QuestController.instance.activeQuests.FirstOrDefault(p => p != null && p.type == type);
+            if (found != null)
+            {
+                return found;
+            }
+            QuestController.instance.AddNewQuest();
+            Wait(0.1f);
+        }
+        throw new Exception("no " + type + " point");
+    }
+
+    public Play Tap(QuestPoint point)
+    {
+        Vector3 p = point.transform.position;
+        return Do(FormattableString.Invariant($"tap {p.x} {p.y}"));
+    }
+
     public static PlayerStats Stats { get { return PlayerStats.instance; } }
+    public static Ally Player { get { return PlayerStats.instance.playerChar; } }
+    public static Inventory Bag { get { return Inventory.instance; } }
 }
