@@ -112,7 +112,7 @@ public static class Scene
         craft.epicCost = 5;
         craft.legendaryCost = 5;
         AddStoragePlace storage = Blank(Add<AddStoragePlace>(Obj("AddStoragePlace")));
-        storage.itemsStorageCostMoney = 5000;
+        storage.itemsStorageCostMoney = 2000;
         storage.itemsStorageCostCrystal = 50;
         storage.allyStorageCostMoney = 5000;
         storage.allyStorageCostCrystal = 50;

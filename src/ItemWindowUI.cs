@@ -117,7 +117,11 @@ public class ItemWindowUI : MonoBehaviour
     {
         if (currItem != null)
         {
-            currItem.UpgradeLevel();
+            // Below the level cap a refused upgrade means the money ran short.
+            if (!currItem.UpgradeLevel() && currItem.level < 12)
+            {
+                InfoMessageUI.instance.NewMessage("Недостаточно денег!");
+            }
             RefreshWindow();
             PlayerStats.instance.playerChar.CheckItemStats();
             UIController.instance.GetPlayerStats();

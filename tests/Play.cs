@@ -72,6 +72,12 @@ public class Play
         return Do(FormattableString.Invariant($"tap {p.x} {p.y}"));
     }
 
+    /// <summary>The info message is queued or on screen.</summary>
+    public static bool Told(string message)
+    {
+        return InfoMessageUI.instance.messages.Contains(message) || InfoMessageUI.instance.messageField.text == message;
+    }
+
     public static PlayerStats Stats { get { return PlayerStats.instance; } }
     public static Ally Player { get { return PlayerStats.instance.playerChar; } }
     public static Inventory Bag { get { return Inventory.instance; } }

@@ -30,6 +30,6 @@ public class QuestPointTests
 
         play.Tap(point);
         Assert.Equal(2500, Play.Stats.money);
-        Assert.Contains("Нужно 1 энергии!", InfoMessageUI.instance.messages);
+        Assert.True(Play.Told("Нужно 1 энергии!"));
     }
 }
