@@ -36,12 +36,13 @@ namespace UnityEngine.Advertisements
         {
         }
 
+        /// <summary>The result comes back on the next frame, once the video has been watched.</summary>
         public static void Show(string placementId, ShowOptions options)
         {
             ShowResult result = nextAdFinishes ? ShowResult.Finished : ShowResult.Failed;
             nextAdFinishes = false;
             Notes.Add("ads: video " + result);
-            options?.resultCallback?.Invoke(result);
+            Engine.nextFrame.Add(() => options?.resultCallback?.Invoke(result));
         }
 
         /// <summary>For a test's own call only: the next video is ready and is watched to the end.</summary>

@@ -438,6 +438,7 @@ namespace UnityEngine
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         internal static List<PendingDestroy> pendingDestroys = new List<PendingDestroy>();
         internal static List<PendingInvoke> invokes = new List<PendingInvoke>();
+        internal static List<Action> nextFrame = new List<Action>();
         internal static bool loading;
         internal static int frameCount;
         internal static Action<Exception> onException = e => Console.Error.WriteLine("[exception] " + e);
@@ -449,6 +450,8 @@ namespace UnityEngine
             coroutines = new List<Coroutine>();
             pendingDestroys = new List<PendingDestroy>();
             invokes = new List<PendingInvoke>();
+            nextFrame = new List<Action>();
+            Notes.lines.Clear();
             DG.Tweening.TweenRunner.tweens.Clear();
             Resources.registry.Clear();
             Input.Clear();
@@ -621,6 +624,19 @@ namespace UnityEngine
         {
             frameCount++;
             Time.deltaTime = seconds * Time.timeScale;
+            List<Action> calls = nextFrame;
+            nextFrame = new List<Action>();
+            foreach (Action call in calls)
+            {
+                try
+                {
+                    call();
+                }
+                catch (Exception e)
+                {
+                    Report(e);
+                }
+            }
 
             List<GameObject> live = objects.ToList();
             foreach (GameObject go in live)
