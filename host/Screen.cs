@@ -5,12 +5,13 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The screen as text: what changed since it was last read. Art is blank, so the screen is its
-/// texts and pictures, the windows shown or hidden, the info messages, the buttons that appear, the tappable
+/// texts, bars and pictures, the windows shown or hidden, the info messages, the buttons that appear, the tappable
 /// points and what the browser, store and ads stand-ins were handed.
 /// </summary>
 public class ScreenText
 {
     private readonly Dictionary<Component, string> texts = new Dictionary<Component, string>();
+    private readonly Dictionary<Slider, string> bars = new Dictionary<Slider, string>();
     private readonly Dictionary<Image, Sprite> sprites = new Dictionary<Image, Sprite>();
     private readonly Dictionary<GameObject, bool> shown = new Dictionary<GameObject, bool>();
     private List<string> messages = new List<string>();
@@ -43,6 +44,16 @@ public class ScreenText
                     lines.Add(Game.Path(go) + ": " + text.Replace("\n", " / "));
                 }
                 texts[c] = text;
+            }
+            Slider slider = go.GetComponent<Slider>();
+            string bar = slider == null ? null : "[" + slider.value.ToString("0.##") + "/" + slider.maxValue.ToString("0.##") + "]";
+            if (slider != null && (bars.TryGetValue(slider, out string last) ? last != bar : slider.value != 0))
+            {
+                lines.Add(Game.Path(go) + ": " + bar);
+            }
+            if (slider != null)
+            {
+                bars[slider] = bar;
             }
             Image image = go.GetComponent<Image>();
             if (image != null && image.sprite != null && (!sprites.TryGetValue(image, out Sprite before) || before != image.sprite))

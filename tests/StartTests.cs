@@ -1,4 +1,8 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Text;
+using UnityEngine;
 using Xunit;
 
 public class StartTests
@@ -37,5 +41,24 @@ public class StartTests
         Play.Stats.energy = 10;
         play.Wait(240);
         Assert.Equal("12/30", UIController.instance.energyText.text);
+    }
+
+    [Fact]
+    public void SaveFromAnotherDayRefreshesDailiesAndRefillsEnergy()
+    {
+        Play play = new Play().SkipAssistant();
+        MissionController.instance.AddProgress(2, Mission.MissionType.TapQuests);
+        Play.Stats.energy = 5;
+        Play.Stats.SaveGame();
+        play.Wait(0.5f);
+        string file = Path.Combine(play.folder, "data.json");
+        PlayerStats.Save save = JsonUtility.FromJson<PlayerStats.Save>(Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(file))));
+        save.day = save.day == 1 ? 2 : save.day - 1;
+        File.WriteAllText(file, Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonUtility.ToJson(save, true))));
+
+        play.Restart();
+        Assert.Equal(6, MissionController.instance.missions.Count);
+        Assert.All(MissionController.instance.missions, m => Assert.Equal(0, m.progress));
+        Assert.Equal(Play.Stats.energyMax, Play.Stats.energy);
     }
 }
