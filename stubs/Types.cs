@@ -5,8 +5,8 @@ namespace UnityEngine
 {
     public struct Vector2
     {
-        public float x;
-        public float y;
+        internal float x;
+        internal float y;
 
         public Vector2(float x, float y)
         {
@@ -34,9 +34,9 @@ namespace UnityEngine
 
     public struct Vector3
     {
-        public float x;
+        internal float x;
         public float y;
-        public float z;
+        internal float z;
 
         public Vector3(float x, float y)
         {
@@ -80,7 +80,7 @@ namespace UnityEngine
         public float r;
         public float g;
         public float b;
-        public float a;
+        internal float a;
 
         public Color(float r, float g, float b)
         {
@@ -109,10 +109,10 @@ namespace UnityEngine
 
     public struct Color32
     {
-        public byte r;
-        public byte g;
-        public byte b;
-        public byte a;
+        internal byte r;
+        internal byte g;
+        internal byte b;
+        internal byte a;
 
         public Color32(byte r, byte g, byte b, byte a)
         {
