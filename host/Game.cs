@@ -14,13 +14,13 @@ public static class Game
 {
     public const float Frame = 0.05f;
 
-    /// <summary>Runs the game for that many seconds, in frames of 50 ms.</summary>
+    /// <summary>Runs the game for that many seconds of game time, in frames of 50 ms of it.</summary>
     public static void Run(float seconds)
     {
         int frames = Math.Max(1, (int)Math.Round(seconds / Frame));
         for (int i = 0; i < frames; i++)
         {
-            Engine.RunFrame(Frame);
+            Engine.RunFrame(Time.timeScale > 0 ? Frame / Time.timeScale : Frame);
         }
     }
 
