@@ -36,11 +36,15 @@ public class AdsTests
         Assert.NotNull(Game.Execute("AdsRewardUI PickUpReward 10"));
         Assert.Equal(crystals, Play.Stats.crystals);
 
-        play.Do("AdsRewardUI PickUpReward 1");
+        play.Wait(0.5f).Do("AdsRewardUI PickUpReward 1");
         Assert.Equal(crystals + 10, Play.Stats.crystals);
         Assert.NotNull(Game.Execute("AdsRewardUI PickUpReward 1"));
         Assert.Equal(crystals + 10, Play.Stats.crystals);
         Assert.True(AdsRewardUI.instance.rewardButtons[0].isPickup);
+
+        play.Restart();
+        Assert.True(AdsRewardUI.instance.rewardButtons[0].isPickup);
+        Assert.Equal(1, Play.Stats.adsProgress);
     }
 
     [Fact]

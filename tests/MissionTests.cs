@@ -55,5 +55,9 @@ public class MissionTests
         Assert.True(StoryUI.instance.storyMissionsButtons[1].interactable);
         Assert.Contains(MissionController.instance.missions, m => m.loadName == "StoryNextMission");
         Assert.Contains(AssistentUI.instance.messages, m => m.messageText == "storyEnd1");
+
+        play.Restart();
+        Assert.True(StoryUI.instance.allStories[0].missions[0].missionComplite);
+        Assert.Contains(MissionController.instance.missions, m => m.loadName == "StoryNextMission");
     }
 }

@@ -21,6 +21,10 @@ public class SkillTests
         Play.Bag.skillMidSouls = 50;
         Assert.NotNull(Game.Execute("SkillUnlockBox#2 BuySkill"));
         Assert.False(SkillWindowUI.instance.FindSkill("Rage").unlocked);
+
+        play.Restart();
+        Assert.True(SkillWindowUI.instance.FindSkill("Heal").unlocked);
+        Assert.Equal(2, Play.Bag.skillSmallSouls);
     }
 
     [Fact]
