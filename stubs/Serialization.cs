@@ -199,10 +199,7 @@ namespace UnityEngine
             {
                 root.transform.position = position.Value;
             }
-            if (!Engine.loading)
-            {
-                Wake(root);
-            }
+            Engine.RefreshActive(root);
             return map[original];
         }
 
@@ -239,25 +236,6 @@ namespace UnityEngine
                 CloneTree(child.gameObject, go, map, sources);
             }
             return go;
-        }
-
-        private static void Wake(GameObject go)
-        {
-            go.activeCached = go.activeInHierarchy;
-            if (go.activeCached)
-            {
-                foreach (Component c in go.components.ToList())
-                {
-                    if (c is MonoBehaviour mb && !mb.destroyed && go.activeInHierarchy)
-                    {
-                        Engine.Activate(mb);
-                    }
-                }
-            }
-            foreach (Transform child in go.transform.children.ToList())
-            {
-                Wake(child.gameObject);
-            }
         }
     }
 
