@@ -61,8 +61,8 @@ public static class Scene
         Inventory inventory = Add<Inventory>(Obj("Inventory"));
         inventory.testItems = Content.firstItems.ToList();
 
-        UIController ui = BuildUI();
-        Battle battle = BuildBattle();
+        BuildUI();
+        BuildBattle();
         stats.inventory = inventory;
 
         InfoMessageUI info = Blank(Add<InfoMessageUI>(Obj("InfoMessageUI")));

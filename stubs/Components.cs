@@ -36,9 +36,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         private AudioClip audioClip;
-        internal bool playing;
         internal float volume = 1;
-        internal int oneShots;
 
         public AudioClip clip
         {
@@ -48,17 +46,14 @@ namespace UnityEngine
 
         public void Play()
         {
-            playing = true;
         }
 
         public void Stop()
         {
-            playing = false;
         }
 
         public void PlayOneShot(AudioClip clip)
         {
-            oneShots++;
         }
     }
 

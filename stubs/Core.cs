@@ -460,7 +460,6 @@ namespace UnityEngine
             frameCount = 0;
             Debug.unityLogger.logEnabled = true;
             UnityEngine.Advertisements.Advertisement.Reset();
-            UnityEngine.Purchasing.UnityPurchasing.Reset();
         }
 
         /// <summary>While loading, objects are built and wired with no Awake or OnEnable.</summary>

@@ -1,6 +1,5 @@
 // Stand-in for the Unity IAP package (IStoreListener API). It is not Unity IAP and reaches no
-// store: initialization succeeds with the configured products, and every purchase fails unpaid
-// unless a test's own call pays for the next one.
+// store: initialization succeeds with the configured products, and every purchase fails unpaid.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -104,11 +103,6 @@ namespace UnityEngine.Purchasing
 
     public class PurchaseEventArgs
     {
-        internal PurchaseEventArgs(Product product)
-        {
-            purchasedProduct = product;
-        }
-
         public Product purchasedProduct { get; }
     }
 
@@ -178,23 +172,10 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        private static bool payNext;
-
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             Notes.Add("store: initialized with " + string.Join(", ", builder.products.all.Select(p => p.definition.id)));
             listener.OnInitialized(new Store(listener, builder.products), new Extensions());
-        }
-
-        /// <summary>For a test's own call only: the next purchase is paid.</summary>
-        internal static void PayNextPurchase()
-        {
-            payNext = true;
-        }
-
-        internal static void Reset()
-        {
-            payNext = false;
         }
 
         private class Store : IStoreController
@@ -211,17 +192,8 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(Product product)
             {
-                if (payNext)
-                {
-                    payNext = false;
-                    Notes.Add("store: " + product.definition.id + " paid");
-                    listener.ProcessPurchase(new PurchaseEventArgs(product));
-                }
-                else
-                {
-                    Notes.Add("store: " + product.definition.id + " failed (unpaid)");
-                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                }
+                Notes.Add("store: " + product.definition.id + " failed (unpaid)");
+                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
             }
         }
 

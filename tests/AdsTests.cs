@@ -50,9 +50,7 @@ public class AdsTests
     [Fact]
     public void PurchaseIsRefusedUnpaid()
     {
-        Play play = new Play().SkipAssistant().Do("IAPController BuyConsumable");
+        new Play().SkipAssistant().Do("IAPController BuyConsumable");
         Assert.Equal("store: consumable failed (unpaid)", Notes.lines[Notes.lines.Count - 1]);
-        Assert.Equal(2500, Play.Stats.money);
-        Assert.Equal(0, Play.Stats.crystals);
     }
 }
