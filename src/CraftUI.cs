@@ -62,6 +62,7 @@ public class CraftUI : MonoBehaviour {
                 if (Inventory.instance.rareCrystals >= rareCost) {
                     Inventory.instance.SpendCrystals(type, rareCost);
                     ProgressController.instance.GetItemPrice(ProgressController.LevelItemPrice.MinRareType.Rare);
+                    MissionController.instance.AddProgress(1, Mission.MissionType.ItemCraft);
                 }
                     break;
             }
@@ -69,6 +70,7 @@ public class CraftUI : MonoBehaviour {
                 if (Inventory.instance.epicCrystals >= epicCost) {
                     Inventory.instance.SpendCrystals(type, epicCost);
                     ProgressController.instance.GetItemPrice(ProgressController.LevelItemPrice.MinRareType.Epic);
+                    MissionController.instance.AddProgress(1, Mission.MissionType.ItemCraft);
                 }
                 break;
             }
@@ -76,12 +78,12 @@ public class CraftUI : MonoBehaviour {
                 if (Inventory.instance.legendaryCrystals >= legendaryCost) {
                     Inventory.instance.SpendCrystals(type, legendaryCost);
                     ProgressController.instance.GetItemPrice(ProgressController.LevelItemPrice.MinRareType.Legendary);
+                    MissionController.instance.AddProgress(1, Mission.MissionType.ItemCraft);
                 }
                 break;
             }
         }
 
         RefreshCurrCrystalValue();
-        MissionController.instance.AddProgress(1, Mission.MissionType.ItemCraft);
     }
 }

@@ -445,9 +445,7 @@ public class QuestPoint : MonoBehaviour
 
         public void CheckDrop()
         {
-            // Random.Range(0, 101) yields 0 to 100, so a chance of 100 still fails on a roll of
-            // 100, and 0 never drops.
-            if (chance > Random.Range(0, 101))
+            if (chance > Random.Range(0, 100))
             {
                 isDrop = true;
             }

@@ -75,6 +75,7 @@ public class ItemTests
         play.Do("CraftUI ItemCraft Rare").Wait(0.5f);
         Assert.Empty(Play.Bag.items);
         Assert.Equal(4, Play.Bag.rareCrystals);
+        Assert.Equal(0, MissionController.instance.missions.Find(m => m.loadName == "DailyCraft").progress);
 
         Play.Bag.epicCrystals = 5;
         play.Do("CraftUI ItemCraft Epic").Wait(0.5f);

@@ -32,4 +32,18 @@ public class QuestPointTests
         Assert.Equal(2500, Play.Stats.money);
         Assert.True(Play.Told("Нужно 1 энергии!"));
     }
+
+    [Fact]
+    public void SureRewardAlwaysDropsAndZeroChanceNever()
+    {
+        QuestPoint.Price sure = new QuestPoint.Price { chance = 100 };
+        QuestPoint.Price never = new QuestPoint.Price { chance = 0 };
+        for (int i = 0; i < 1000; i++)
+        {
+            sure.CheckDrop();
+            never.CheckDrop();
+            Assert.True(sure.isDrop);
+            Assert.False(never.isDrop);
+        }
+    }
 }
