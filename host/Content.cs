@@ -56,7 +56,7 @@ public static class Content
         allies.Add(AllyPrefab("Knight", "Рыцарь", 1, 150, 12, 8, 90, "KnifeHit", Status.BreakArmor));
         allies.Add(AllyPrefab("Healer", "Целительница", 2, 110, 8, 5, 110, "MassHeal", Status.Heal));
 
-        enemies.Add(EnemyPrefab("Slime", 4, 2, 5, 70, new[] { "Зелёный", "Синий" }, "Слизень", "TargetStun", Status(Status.Stun, 1, true)));
+        enemies.Add(EnemyPrefab("Slime", 4, 2, 5, 70, new[] { "Зелёный", "Синий" }, "Слизень", "TargetStun", Status(Status.Stun, 2, true)));
         enemies.Add(EnemyPrefab("Bandit", 6, 3, 7, 90, new[] { "Злой", "Хитрый" }, "Бандит", "StrikeAll", Status(Status.Poison, 3, true, 60), Status(Status.UnHeal, 2, true, 40)));
 
         // Items of every tier, Items/Level<tech * 5 - 5>/<prefabName>, and a box for each level band

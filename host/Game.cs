@@ -14,14 +14,20 @@ public static class Game
 {
     public const float Frame = 0.05f;
 
-    /// <summary>Runs the game for that many seconds of game time, in frames of 50 ms of it.</summary>
+    /// <summary>
+    /// Runs the game for that many seconds of game time, in frames of 50 ms of real time as a
+    /// device's frames are: at a slowed time scale a frame advances less game time. While time
+    /// stands still a frame counts its real length, so the wait ends.
+    /// </summary>
     public static void Run(float seconds)
     {
-        int frames = Math.Max(1, (int)Math.Round(seconds / Frame));
-        for (int i = 0; i < frames; i++)
+        float elapsed = 0;
+        do
         {
-            Engine.RunFrame(Time.timeScale > 0 ? Frame / Time.timeScale : Frame);
+            Engine.RunFrame(Frame);
+            elapsed += Time.deltaTime > 0 ? Time.deltaTime : Frame;
         }
+        while (elapsed < seconds - Frame / 2);
     }
 
     /// <summary>Every live object, roots in the order they were made, each followed by its children.</summary>
@@ -78,7 +84,7 @@ public static class Game
                 error = Call(words);
                 break;
         }
-        Run(Frame);
+        Engine.RunFrame(Frame);
         return error;
     }
 

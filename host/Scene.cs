@@ -71,6 +71,7 @@ public static class Scene
         MissionController missions = Blank(Add<MissionController>(Obj("MissionController")));
         missions.prefab = Content.missionBox;
         stats.missionController = missions;
+        Wire(Child<Button>(missions.contractBar, "AddContractMission"), missions, "AddContractMission");
         stats.storyUI = BuildStory();
         stats.skillWindow = BuildSkillWindow();
 
@@ -116,6 +117,10 @@ public static class Scene
         storage.itemsStorageCostCrystal = 50;
         storage.allyStorageCostMoney = 5000;
         storage.allyStorageCostCrystal = 50;
+        storage.moneyButton.transform.SetParent(storage.addWindow.transform);
+        storage.crystalButton.transform.SetParent(storage.addWindow.transform);
+        Wire(Add<Button>(storage.moneyButton), storage, "BuyMoney");
+        Wire(Add<Button>(storage.crystalButton), storage, "BuyCrystals");
 
         Add<TapController>(Obj("TapController"));
         QuestController quests = Blank(Add<QuestController>(Obj("QuestController")));
@@ -140,6 +145,8 @@ public static class Scene
         ui.evolutionAlly = Content.AllyCard(Obj("evolutionAlly", ui.evolutionWindow));
         ui.targetFoodAlly = Content.AllyCard(Obj("targetFoodAlly", ui.evolutionWindow));
         ui.foodAncor.SetParent(ui.evolutionWindow.transform);
+        ui.foodAllyButton.transform.SetParent(ui.evolutionWindow.transform);
+        Wire(ui.foodAllyButton, ui, "UpAllyStars");
         Label(ui.gameObject, "MapTitle", "mapTitle");
         Label(ui.pauseWindow, "PauseTitle", "pauseTitle");
         foreach (string method in new[] { "ClosePauseMenu", "ChangeMusic", "ChangeEffects", "ChangeLanguage", "OpenVk" })
@@ -177,6 +184,7 @@ public static class Scene
         battle.rewardAncor.SetParent(battle.battleEndWindow.transform);
         battle.restartBattleButton.transform.SetParent(battle.battleEndWindow.transform);
         Wire(battle.restartBattleButton, battle, "RestartMission");
+        Wire(Child<Button>(battle.battleEndWindow, "ExitBattle"), battle, "ExitBattle");
         battle.skillButtons = List(5, i =>
         {
             GameObject button = Obj("skill" + i, battle.battleWindow, false);
@@ -217,13 +225,13 @@ public static class Scene
         StoryPart first = Add<StoryPart>(Obj("Chapter1", story.gameObject, false));
         first.storyPartID = "Chapter1";
         first.storyName = "Глава 1";
-        AddStoryMission(first, "M1", 1, 2, new List<Enemy> { Content.enemies[0] }, Content.chapterOneEnd, Content.missions["StoryNextMission"]);
+        AddStoryMission(first, "M1", 1, 2, new List<Enemy> { Content.enemies[0] }, null, Content.missions["StoryNextMission"]);
         AddStoryMission(first, "M2", 2, 3, new List<Enemy> { Content.enemies[1] }, Content.chapterOneEnd, null);
         StoryPart second = Add<StoryPart>(Obj("Chapter2", story.gameObject, false));
         second.storyPartID = "Chapter2";
         second.storyName = "Глава 2";
         second.previosStory = first;
-        AddStoryMission(second, "M3", 3, 3, Content.enemies.ToList(), Content.chapterTwoEnd, null);
+        AddStoryMission(second, "M3", 3, 3, Content.enemies.ToList(), null, null);
         AddStoryMission(second, "M4", 4, 4, Content.enemies.ToList(), Content.chapterTwoEnd, null);
         story.allStories = new List<StoryPart> { first, second };
         return story;

@@ -25,7 +25,7 @@ public class MissionTests
     [Fact]
     public void ContractNeedsATicket()
     {
-        Play play = new Play().SkipAssistant().Do("MissionController AddContractMission").Wait(0.5f);
+        Play play = new Play().SkipAssistant().Do("MissionController RefreshBoxes Contract").Do("MissionController AddContractMission").Wait(0.5f);
         Assert.True(Play.Told("Не хватает допуска"));
         Assert.DoesNotContain(MissionController.instance.missions, m => m.missionCategory == Mission.MissionCategory.Contract);
 
@@ -54,7 +54,7 @@ public class MissionTests
         Assert.True(StoryUI.instance.allStories[0].missions[0].missionComplite);
         Assert.True(StoryUI.instance.storyMissionsButtons[1].interactable);
         Assert.Contains(MissionController.instance.missions, m => m.loadName == "StoryNextMission");
-        Assert.Contains(AssistentUI.instance.messages, m => m.messageText == "storyEnd1");
+        Assert.DoesNotContain(AssistentUI.instance.messages, m => m.messageText == "storyEnd1");
 
         play.Restart();
         Assert.True(StoryUI.instance.allStories[0].missions[0].missionComplite);
