@@ -196,6 +196,11 @@ public class Ally : MonoBehaviour
             case Item.ItemType.Accessory:
                 Inventory.instance.PutItem(item);
                 additionalItems.Remove(item);
+                // The accessories left are renamed by their new positions.
+                for (int i = 0; i < additionalItems.Count; i++)
+                {
+                    additionalItems[i].name = ("player" + item.itemType + i);
+                }
                 break;
             default:
                 break;

@@ -24,7 +24,7 @@ public class AllyBox : MonoBehaviour
 
     /// <summary>
     /// Weighted pick. Example: chances 1 and 3 give a total of 4; a roll of 2.5 falls in (1, 4] and
-    /// picks the second hero. An entry with chance 0 is never picked.
+    /// picks the second hero, and a roll of 0 the first. An entry with chance 0 is never picked.
     /// </summary>
     public Ally SearchAlly()
     {
@@ -42,7 +42,7 @@ public class AllyBox : MonoBehaviour
 
         for(int i = 0; i < allyChances.Count; i++)
         {
-            if (findChance > currChance && findChance <= (currChance+ allyChances[i].chance))
+            if (allyChances[i].chance > 0 && findChance <= (currChance+ allyChances[i].chance))
             {
                 needAlly = allyChances[i].ally;
                 break;

@@ -88,6 +88,11 @@ public class AllyCardUI : MonoBehaviour
                     stars[i].SetActive(true);
                 }
             }
+            else
+            {
+                rareRank.text = "";
+                upInfo.gameObject.SetActive(false);
+            }
         }
 
         // A card loaded with an ally keeps that ally, so filling currEnemy as well would let the

@@ -496,9 +496,9 @@ public class Battle : MonoBehaviour
             damageCount *= critModify;
             if (critModify > 1) { isCrit = true; }
 
-            // The passive check runs for every attacker, including enemies, and a ready
-            // "TargetStrikes" on the player is spent through UseSkill.
-            if (GetPassiveSkill("TargetStrikes", true))
+            // A ready "TargetStrikes" on the player is spent through UseSkill on the player's own
+            // attack.
+            if (attacker == playerBattle && GetPassiveSkill("TargetStrikes", true))
             {
                 ignoreDefence = true;
             }
@@ -1149,7 +1149,7 @@ public class Battle : MonoBehaviour
                 {
                     currHeroStats.hp -= damageCount;
                 }
-                if (currHeroStats.hp <= 0)
+                if (currHeroStats.hp <= 0 && !isDead)
                 {
                     // "LastHero" is spent, but it has no effect beyond the log.
                     if (Battle.instance.GetPassiveSkill("LastHero", true))
@@ -1177,7 +1177,7 @@ public class Battle : MonoBehaviour
             else
             {
                 currEnemyStats.hp -= damageCount;
-                if (currEnemyStats.hp <= 0)
+                if (currEnemyStats.hp <= 0 && !isDead)
                 {
                     isDead = true;
                     // Any enemy death spends a ready "VictoryForce" on the player.
@@ -1433,9 +1433,7 @@ public class Battle : MonoBehaviour
                 {
                     if (!isHero)
                     {
-                        // This reads StunImmunity from the selected enemy, not from the one
-                        // getting the stun.
-                        if (Battle.instance.GetPassiveSkill("StunImmunity", false))
+                        if (currEnemyStats.skills.Exists(skill => skill.skillName == "StunImmunity"))
                         {
                             canAdd = false;
                         }

@@ -175,14 +175,20 @@ public class Inventory : MonoBehaviour {
                 PlayerPrefs.SetInt("ArmorEquip" + i, 1);
                 PlayerStats.instance.allAllies[i].armor.SaveItem("playerArmor" + i);
                 PlayerPrefs.SetString("playerArmorSavePlace" + i, "Items/Level" + ((PlayerStats.instance.allAllies[i].armor.tech*5)-5) + "/" + PlayerStats.instance.allAllies[i].armor.prefabName);
+            } else {
+                PlayerPrefs.SetInt("ArmorEquip" + i, 0);
             }
 
             if (PlayerStats.instance.allAllies[i].weapon != null) {
                 PlayerPrefs.SetInt("WeaponEquip" + i, 1);
                 PlayerStats.instance.allAllies[i].weapon.SaveItem("playerWeapon" + i);
                 PlayerPrefs.SetString("playerWeaponSavePlace" + i, "Items/Level" + ((PlayerStats.instance.allAllies[i].weapon.tech * 5) - 5) + "/" + PlayerStats.instance.allAllies[i].weapon.prefabName);
+            } else {
+                PlayerPrefs.SetInt("WeaponEquip" + i, 0);
             }
 
+            // Empty accessory slots are dropped, so the count matches the paths saved below.
+            PlayerStats.instance.allAllies[i].additionalItems.RemoveAll(add => add == null);
             PlayerPrefs.SetInt("PlayerAdds" + i, PlayerStats.instance.allAllies[i].additionalItems.Count);
             for (int j = 0; j < PlayerStats.instance.allAllies[i].additionalItems.Count; j++) {
                 if (PlayerStats.instance.allAllies[i].additionalItems[j] != null) {
@@ -207,8 +213,9 @@ public class Inventory : MonoBehaviour {
             InfoMessageUI.instance.NewMessage("Предметы инвентаря сломаны");
         }
 
-        try {
-            for (int i = 0; i < PlayerStats.instance.allAllies.Count; i++) {
+        for (int i = 0; i < PlayerStats.instance.allAllies.Count; i++) {
+            // Each ally loads on its own, so one broken item leaves the others' equipment whole.
+            try {
                 if (PlayerPrefs.GetInt("ArmorEquip" + i, 0) == 1) {
                     var currA = Instantiate(Resources.Load<Item>(PlayerPrefs.GetString("playerArmorSavePlace" + i)));
                     PlayerStats.instance.allAllies[i].EquipItem(currA);
@@ -226,10 +233,9 @@ public class Inventory : MonoBehaviour {
                     PlayerStats.instance.allAllies[i].EquipItem(currAdd);
                     currAdd.LoadItem("playerAdd" + i + j);
                 }
-
+            } catch {
+                InfoMessageUI.instance.NewMessage("Предметы персонажа сломаны");
             }
-        } catch {
-            InfoMessageUI.instance.NewMessage("Предметы персонажа сломаны");
         }
     }
 }

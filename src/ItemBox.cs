@@ -29,8 +29,7 @@ public class ItemBox : MonoBehaviour
 
     /// <summary>
     /// Weighted pick: the chance of each entry is its weight divided by the total weight. Returns
-    /// null for an empty list. Because the first bound is exclusive, a roll of exactly 0 matches no
-    /// entry.
+    /// null for an empty list. A roll of exactly 0 goes to the first entry with a weight.
     /// </summary>
     public Item SearchItem()
     {
@@ -45,7 +44,7 @@ public class ItemBox : MonoBehaviour
         addRandom = Random.Range(0, maxPercent);
         for (int i = 0; i < itemChances.Count; i++)
         {
-            if (addRandom > minPercent && addRandom <= minPercent + itemChances[i].chance)
+            if (itemChances[i].chance > 0 && addRandom <= minPercent + itemChances[i].chance)
             {
                 finalItem = itemChances[i].item;
                 break;

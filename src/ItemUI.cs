@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// Item slot that opens the item window on a short tap and shows a stat popup after holding for
-/// more than 0.3 seconds.
+/// more than 0.3 seconds; an empty slot does neither.
 /// </summary>
 public class ItemUI : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
 {
@@ -107,6 +107,7 @@ public class ItemUI : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPo
         }
         else
         {
+            item = null;
             graphics.sprite = emptyItem;
             levelText.text = "";
             techText.text = "";
@@ -139,10 +140,12 @@ public class ItemUI : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPo
                 break;
 
             case OpenType.FastEquip:
-                ItemWindowUI.instance.currItem = item;
-                // Reads item.isEquip with no null check, unlike the Inventory branch.
-                ItemWindowUI.instance.EquipItem(!item.isEquip);
-                UIController.instance.RefreshSpeedInventory();
+                if (item != null)
+                {
+                    ItemWindowUI.instance.currItem = item;
+                    ItemWindowUI.instance.EquipItem(!item.isEquip);
+                    UIController.instance.RefreshSpeedInventory();
+                }
                 break;
         }
     }
@@ -175,7 +178,7 @@ public class ItemUI : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPo
             if (isPressed)
             {     
                 pressTime += Time.deltaTime;
-                if (pressTime > 0.3f)
+                if (pressTime > 0.3f && item != null)
                 {
                     if (!smallInfo.activeSelf)
                     {

@@ -35,7 +35,7 @@ public class LangController : MonoBehaviour
 
     /// <summary>
     /// Scans the whole XML on every call and keeps the attribute from the last element named text;
-    /// a missing attribute gives null, not the error string.
+    /// a missing attribute gives the error string.
     /// </summary>
     public string GetText(string textID)
     {
@@ -49,7 +49,7 @@ public class LangController : MonoBehaviour
                 reader.XmlResolver = null;
                 while (reader.Read())
                 {
-                    if (reader.Name == "text")
+                    if (reader.Name == "text" && reader.NodeType == System.Xml.XmlNodeType.Element)
                     {
                         result = reader.GetAttribute(textID);
                     }
@@ -62,16 +62,15 @@ public class LangController : MonoBehaviour
                 reader.XmlResolver = null;
                 while (reader.Read())
                 {
-                    if (reader.Name == "text")
+                    if (reader.Name == "text" && reader.NodeType == System.Xml.XmlNodeType.Element)
                     {
                         result = reader.GetAttribute(textID);
                     }
                 }
                 break;
         }
-        // Only an empty string is replaced; a null result from a missing attribute is returned as
-        // is.
-        if (result == "")
+        // An empty or missing text gives the error marker.
+        if (string.IsNullOrEmpty(result))
         {
             result = textID + " error localization";
         }

@@ -36,12 +36,12 @@ public class MissionBox : MonoBehaviour
         {
             chanceMax += missionChances[i].chance;
         }
-        // Roll in 0..sum. With chances 1 and 3, a roll in (0,1] picks the first and (1,4] the
-        // second; a roll of exactly 0 picks nothing and returns null.
+        // Roll in 0..sum. With chances 1 and 3, a roll in [0,1] picks the first and (1,4] the
+        // second.
         randomChance = Random.Range(0, chanceMax);
         for (int i = 0; i < missionChances.Count; i++)
         {
-            if (randomChance > currChance && randomChance <= currChance + missionChances[i].chance)
+            if (missionChances[i].chance > 0 && randomChance <= currChance + missionChances[i].chance)
             {
                 currMission = missionChances[i].mission;
                 break;

@@ -268,11 +268,12 @@ public class MissionController : MonoBehaviour
                 {
                     missions.Remove(missions[testCount]);
                     testCount = 0;
+                    continue;
                 }
                 if (missions[testCount].daily)
                 {
-                    // Ending a daily mission pays its rewards and destroys it, then the same index
-                    // is checked again.
+                    // Ending a daily mission drops it and its box, unpaid, then the same index is
+                    // checked again.
                     MissionEnd(missions[testCount]);
                     repeat = true;
                     testCount--;

@@ -131,8 +131,11 @@ public class NewAllyWindow : MonoBehaviour
         heroName.DOFade(0, 0.1f);
         heroRare.DOFade(0, 0.1f);
         backImg.DOFade(0, 0.1f);
-        // Returns the icon to black ready for the next reveal and resets its bob position.
+        // Returns the icon to black ready for the next reveal and resets its bob position, with
+        // the bobbing stopped so that no move tween shifts it again.
         heroImg.DOColor(new Color(0, 0, 0), 0.1f);
+        StopAllCoroutines();
+        heroImg.rectTransform.DOKill();
         heroImg.rectTransform.localPosition = new Vector3(0,0,0);
 
         mainWindow.SetActive(false);

@@ -553,9 +553,9 @@ public class OldBattle : MonoBehaviour
                 if (lol == true)
                 {
                     // If the enemy already has this type, the new lifeTime is added to the old one
-                    // and the level goes up by one. Otherwise a new entry and an indicator icon
-                    // are created.
-                    if (GetStatus(newStatuses[i].type, false) && !GetStatus(BattleStatus.StatusType.Poison, false))
+                    // and the level goes up by one. Otherwise, and for every Poison, a new entry
+                    // and an indicator icon are created.
+                    if (GetStatus(newStatuses[i].type, false) && newStatuses[i].type != BattleStatus.StatusType.Poison)
                     {
                         GetStatusRef(newStatuses[i].type).lifeTime += newStatuses[i].lifeTime;
                         GetStatusRef(newStatuses[i].type).count += 1;
@@ -578,6 +578,7 @@ public class OldBattle : MonoBehaviour
         {
             for (int i = 0; i < newStatuses.Count; i++)
             {
+                lol = true;
                 if (GetStatus(BattleStatus.StatusType.Immunity, true))
                 {
                     if (newStatuses[i].type == BattleStatus.StatusType.BreakAttack ||
@@ -610,14 +611,14 @@ public class OldBattle : MonoBehaviour
 
                 if (lol == true)
                 {
-                    // For the player, an existing status of this type gets its lifeTime reset, not
-                    // extended. A failure there is only logged.
-                    if (GetStatus(newStatuses[i].type, true) && !GetStatus(BattleStatus.StatusType.Poison, true))
+                    // For the player, an existing status of this type (Poison aside) gets its
+                    // lifeTime reset, not extended. A failure there is only logged.
+                    if (GetStatus(newStatuses[i].type, true) && newStatuses[i].type != BattleStatus.StatusType.Poison)
                     {
                         try
                         {
-                            GetStatusRef(newStatuses[i].type).lifeTime = newStatuses[i].lifeTime;
-                            GetStatusRef(newStatuses[i].type).count += 1;
+                            GetStatusRef(newStatuses[i].type, true).lifeTime = newStatuses[i].lifeTime;
+                            GetStatusRef(newStatuses[i].type, true).count += 1;
                         }
                         catch
                         {
@@ -758,7 +759,7 @@ public class OldBattle : MonoBehaviour
             if (hit)
             {
                 bool isCritial = false;
-                float damage = player.attack * Random.Range(0.8f, 1.2f) * (1 + combo / 100) * GetEffectModify(BattleStatus.StatusType.UpAttack, true) * GetEffectModify(BattleStatus.StatusType.BreakAttack, true);
+                float damage = player.attack * Random.Range(0.8f, 1.2f) * (1 + combo / 100f) * GetEffectModify(BattleStatus.StatusType.UpAttack, true) * GetEffectModify(BattleStatus.StatusType.BreakAttack, true);
 
                 if (Random.Range(0, 100) <= player.critChance)
                 {
@@ -1032,17 +1033,19 @@ public class OldBattle : MonoBehaviour
     }
 
     /// <summary>
-    /// Searches only the enemy status list and returns null if the type is not present.
+    /// Searches the enemy status list, or the player's, and returns null if the type is not
+    /// present.
     /// </summary>
-    public BattleStatus GetStatusRef(BattleStatus.StatusType statusType)
+    public BattleStatus GetStatusRef(BattleStatus.StatusType statusType, bool isPlayer = false)
     {
         BattleStatus result = null;
+        List<BattleStatus> statuses = isPlayer ? playerStatuses : enemyStatuses;
 
-        for (int i = 0; i < enemyStatuses.Count; i++)
+        for (int i = 0; i < statuses.Count; i++)
         {
-            if (enemyStatuses[i].type == statusType)
+            if (statuses[i].type == statusType)
             {
-                result = enemyStatuses[i];
+                result = statuses[i];
                 break;
             }
 

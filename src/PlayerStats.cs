@@ -514,10 +514,8 @@ public class PlayerStats : MonoBehaviour
         }
         else
         {            
-            // Both fades start at once on the same image, and DOTween lets the later tween take
-            // over. Whether the flash shows depends on that overlap.
-            UIController.instance.vignette.DOFade(1, 0.1f);
-            UIController.instance.vignette.DOFade(0, 0.8f);
+            // The flash fades in, then out.
+            UIController.instance.vignette.DOFade(1, 0.1f).OnComplete(() => { UIController.instance.vignette.DOFade(0, 0.8f); });
         }
 
         UIController.instance.ChangeHp(playerChar.hp, playerChar.hpMax);
@@ -967,8 +965,8 @@ public class PlayerStats : MonoBehaviour
         }
         catch
         {
-            // Replaces gameData with the JSON in the relative file "reserve". Every later section
-            // then reads from that data instead of the file loaded at start.
+            // Replaces gameData with the JSON in the relative file "reserve", when there is one.
+            // Every later section then reads from that data instead of the file loaded at start.
             LoadReserve();
             InfoMessageUI.instance.NewMessage("Умения сломаны");
         }
@@ -1230,9 +1228,9 @@ public void AddEnergy(int energyCount)
 
     /// <summary>
     /// Converts the wall-clock gap since the last save into minutes and grants one energy per 3
-    /// minutes, capped at energyMax. Each field uses its own difference, and wrap-around is taken
-    /// from the previous month's or hour's length. For example, a save at 10:20 loaded at 10:50 on
-    /// the same day gives 30 minutes and 10 energy.
+    /// minutes, capped at energyMax. Each field adds its own difference, which for hours and minutes
+    /// may be negative, and a day wrap-around is taken from the previous month's length. For
+    /// example, a save at 10:50 loaded at 11:10 on the same day gives 20 minutes and 6 energy.
     /// </summary>
     public void TimeOffline()
     {
@@ -1245,7 +1243,7 @@ public void AddEnergy(int energyCount)
             {
                 if(System.DateTime.Now.Day > Day)
                 {
-                    timeLap += ((System.DateTime.Now.Day - Day + 1) * 1440);
+                    timeLap += ((System.DateTime.Now.Day - Day) * 1440);
                 }
                 else
                 {
@@ -1267,7 +1265,8 @@ public void AddEnergy(int energyCount)
                 }
                 else
                 {
-                    timeLap += ((24 - Hour + System.DateTime.Now.Hour) * 60);
+                    // An earlier hour takes back what the day difference counted past it.
+                    timeLap -= ((Hour - System.DateTime.Now.Hour) * 60);
                 }
             }
             if(System.DateTime.Now.Minute != Min)
@@ -1278,7 +1277,7 @@ public void AddEnergy(int energyCount)
                 }
                 else
                 {
-                    timeLap += (60 - Min + System.DateTime.Now.Minute);
+                    timeLap -= (Min - System.DateTime.Now.Minute);
                 }
             }
             if(timeLap > 0)
@@ -1318,14 +1317,16 @@ public void AddEnergy(int energyCount)
     }
 
     /// <summary>
-    /// Throws if "reserve" does not exist. In LoadCor that exception escapes the catch block that
-    /// called it.
+    /// Keeps gameData as it is when "reserve" does not exist.
     /// </summary>
     public void LoadReserve()
     {
-        string json = File.ReadAllText("reserve");
+        if (File.Exists("reserve"))
+        {
+            string json = File.ReadAllText("reserve");
 
-        gameData = JsonUtility.FromJson<Save>(json);
+            gameData = JsonUtility.FromJson<Save>(json);
+        }
     }
     #endregion
 

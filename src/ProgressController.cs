@@ -43,6 +43,8 @@ public class ProgressController : MonoBehaviour
             else
             {
                 currItemBoxes.Add(levelItemPrices[levelItemPrices.Count-1].itemBox);
+                levelItemPrices[levelItemPrices.Count-1].itemBox.itemsMinRare = System.Convert.ToInt32(rare);
+                levelItemPrices[levelItemPrices.Count-1].itemBox.itemsMaxRare = System.Convert.ToInt32(rare + 1);
             }
         }
 
@@ -53,7 +55,8 @@ public class ProgressController : MonoBehaviour
 
     /// <summary>
     /// A level of -1 or less means "pick by player level". Otherwise the last entry whose
-    /// levelPrice equals level wins, and nothing spawns if none match.
+    /// levelPrice equals level wins, with the rarity range set as above, and nothing spawns if
+    /// none match.
     /// </summary>
     public void GetItemPrice(LevelItemPrice.MinRareType rare, int level)
     {
@@ -71,6 +74,8 @@ public class ProgressController : MonoBehaviour
 
             if (box != null)
             {
+                box.itemsMinRare = System.Convert.ToInt32(rare);
+                box.itemsMaxRare = System.Convert.ToInt32(rare + 1);
                 Instantiate(box);
             }
         }

@@ -106,8 +106,7 @@ public class QuestController : MonoBehaviour
     }
 
     /// <summary>
-    /// Weighted pick: with chances 1 and 3, a roll in (0,1] picks the first and (1,4] the second. A
-    /// roll of exactly 0 matches nothing and returns null.
+    /// Weighted pick: with chances 1 and 3, a roll in [0,1] picks the first and (1,4] the second.
     /// </summary>
     public QuestPoint SearchItem()
     {
@@ -126,7 +125,7 @@ public class QuestController : MonoBehaviour
 
         for (int i = 0; i < questsList.Count; i++)
         {
-            if (rnd > currChance && rnd <= currChance + questsList[i].chance)
+            if (questsList[i].chance > 0 && rnd <= currChance + questsList[i].chance)
             {
                 item = questsList[i].questPoint;
                 break;

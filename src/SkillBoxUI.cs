@@ -34,13 +34,14 @@ public class SkillBoxUI : MonoBehaviour
     }
 
     /// <summary>
-    /// An empty slot shows placeholder text and an icon, but leaves the name text unchanged.
+    /// An empty slot shows placeholder text, an icon and no name.
     /// </summary>
     public void ResetInfo()
     {
         if(currSkill == null)
         {
             ShowPanel(true);
+            skillName.text = "";
             skillInfo.text = "Пустая ячейка умения";
             skillIcon.sprite = emptySkillIcon;
         } else

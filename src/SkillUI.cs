@@ -89,9 +89,9 @@ public class SkillUI : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IP
             {
                 pressTime += Time.deltaTime;
             }
-            // A press longer than 0.3 seconds opens the tooltip once; pressTime keeps growing
-            // until pointer up resets it.
-            if(pressTime > 0.3f)
+            // A press longer than 0.3 seconds opens the tooltip of the skill once; pressTime keeps
+            // growing until pointer up resets it.
+            if(pressTime > 0.3f && currSkill != null)
             {
                 if(!smallInfo.activeSelf)
                 {

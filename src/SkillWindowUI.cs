@@ -88,7 +88,11 @@ public class SkillWindowUI : MonoBehaviour
     public Skill SearchSkill()
     {
         Skill newSkill = null;
-        // If every weighted skill is already equipped this loop never ends.
+        // With every weighted skill already equipped there is nothing to pick.
+        if (skillChances.TrueForAll(chance => FindSkill(chance.skill)))
+        {
+            return null;
+        }
         do
         {
             float chanceAll = 0;
@@ -100,12 +104,11 @@ public class SkillWindowUI : MonoBehaviour
                 chanceAll += skillChances[i].chance;
             }
             // With weights 1, 3 and roll 2.5, the first range (0,1] fails and the second (1,4]
-            // matches; a roll of exactly 0 matches nothing, leaves newSkill null, and FindSkill on
-            // null then throws.
+            // matches; a roll of exactly 0 goes to the first skill with a weight.
             roll = Random.Range(0, chanceAll);
             for (int i = 0; i < skillChances.Count; i++)
             {
-                if (roll > currChance && roll <= (currChance + skillChances[i].chance))
+                if (skillChances[i].chance > 0 && roll <= (currChance + skillChances[i].chance))
                 {
                     newSkill = skillChances[i].skill;
                     break;

@@ -142,11 +142,9 @@ public class StoryMission : MonoBehaviour
                             ProgressController.instance.GetItemPrice(rewardsFirst[i].itemRareType, rewardsFirst[i].priceCount);
                         }
                     }
-                    // Set inside the loop, so with an empty first-reward list the mission is never
-                    // marked complete.
-                    missionComplite = true;
-                    StoryUI.instance.RefreshMissions();
                 }
+                missionComplite = true;
+                StoryUI.instance.RefreshMissions();
 
                 if(endMessage != null)
                 {

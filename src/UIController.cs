@@ -171,9 +171,10 @@ public class UIController : MonoBehaviour
                 CloseSpeedInventory();
             }
         }
-        // Cleared even when nothing was open, which also re-enables the pause menu.
+        // Cleared even when nothing was open, which also re-enables the pause menu, unless the
+        // battle window is shown.
         lastOpenedWindow = null;
-        isOpen = false;
+        isOpen = battleWindow.activeSelf;
     }
 
     public void ChangeHp(float currHp, float hpMax)

@@ -153,6 +153,17 @@ namespace DG.Tweening
             }
             return count;
         }
+
+        public static int DOKill(this Component target)
+        {
+            int count = 0;
+            foreach (Tween tween in TweenRunner.tweens.Where(t => t.target == target && !t.done))
+            {
+                tween.done = true;
+                count++;
+            }
+            return count;
+        }
     }
 
     public static class DOTweenModuleUI

@@ -7,14 +7,14 @@ using Status = Battle.BattleStatus;
 public class BattleTests
 {
     /// <summary>The first story mission, from the chapter's button to a started fight.</summary>
-    private static Play StoryFight()
+    public static Play StoryFight()
     {
         Play play = new Play().SkipAssistant();
         play.Do("StoryUI OpenPart Chapter1").Do("StoryMission#0 StartMission").Do("Battle StartBattle");
         return play.Do("TutorialController CloseTutorial");
     }
 
-    private static void FightToTheEnd(Play play)
+    public static void FightToTheEnd(Play play)
     {
         for (int i = 0; i < 300 && Battle.instance.isFight; i++)
         {
@@ -101,5 +101,34 @@ public class BattleTests
             stunned = Battle.instance.battleAllies.Any(a => a.GetStatus(Status.StatusType.Stun));
         }
         Assert.True(stunned);
+    }
+
+    [Fact]
+    public void EnemyDeathIsCountedOnceWhenItIsHitAgain()
+    {
+        StoryFight();
+        Battle.BattleHero enemy = Battle.instance.currBattleEnemy;
+        enemy.Damage(100000);
+        enemy.Damage(100000);
+        Assert.Equal(1, MissionController.instance.missions.Find(m => m.loadName == "DailyKill").progress);
+    }
+
+    [Fact]
+    public void PassiveAndStunImmunityBelongToTheirOwnFighter()
+    {
+        StoryFight();
+        Battle battle = Battle.instance;
+        Play.Player.LearnSkill(Object.Instantiate(Content.skills["TargetStrikes"]));
+        Skill strikes = Play.Player.skills.Last();
+        battle.Attack(battle.currBattleEnemy, battle.playerBattle, 1, Vector3.zero);
+        Assert.True(strikes.isReady);
+
+        Battle.BattleHero selected = battle.currBattleEnemy;
+        Battle.BattleHero immune = battle.battleEnemies.First(e => e != selected);
+        immune.currEnemyStats.skills[0].skillName = "StunImmunity";
+        selected.AddStatuses(new List<Status> { new Status(Status.StatusType.Stun, 2, 1, true) });
+        immune.AddStatuses(new List<Status> { new Status(Status.StatusType.Stun, 2, 1, true) });
+        Assert.True(selected.GetStatus(Status.StatusType.Stun));
+        Assert.False(immune.GetStatus(Status.StatusType.Stun));
     }
 }

@@ -81,6 +81,20 @@ public class ItemTests
         play.Do("CraftUI ItemCraft Epic").Wait(0.5f);
         Assert.InRange(Play.Bag.items.Single().rare, 3, 4);
         Assert.Equal(0, Play.Bag.epicCrystals);
+
+        Play.Player.level = 50;
+        Play.Bag.epicCrystals = 5;
+        play.Do("CraftUI ItemCraft Epic").Wait(0.5f);
+        Assert.InRange(Play.Bag.lastItem.rare, 3, 4);
+    }
+
+    [Fact]
+    public void EmptySlotOpensNothingOnTapOrHold()
+    {
+        Play play = new Play().SkipAssistant().Do("UIController OpenCharControlPanel").Do("UIController OpenSpeedInventory");
+        play.Do("ItemUI#0 OnPointerClick").Do("ItemUI#0 OnPointerDown").Wait(0.5f).Do("ItemUI#0 OnPointerUp");
+        Assert.Null(Play.Player.weapon);
+        Assert.False(UIController.instance.playerEquipedItems[0].smallInfo.activeSelf);
     }
 
     [Fact]

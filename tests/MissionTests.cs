@@ -60,4 +60,14 @@ public class MissionTests
         Assert.True(StoryUI.instance.allStories[0].missions[0].missionComplite);
         Assert.Contains(MissionController.instance.missions, m => m.loadName == "StoryNextMission");
     }
+
+    [Fact]
+    public void StoryWinWithoutFirstClearRewardsStillCompletesTheMission()
+    {
+        Play play = BattleTests.StoryFight().Do("Battle EnableAutoBattle AutoBattle");
+        StoryUI.instance.allStories[0].missions[0].rewardsFirst.Clear();
+        BattleTests.FightToTheEnd(play);
+        Assert.True(StoryUI.instance.allStories[0].missions[0].missionComplite);
+        Assert.True(StoryUI.instance.storyMissionsButtons[1].interactable);
+    }
 }
