@@ -580,8 +580,7 @@ public class PlayerStats : MonoBehaviour
             Battle.instance.Lose();
             transform.DOShakePosition(0.25f, 1, 150, 90, false, true);
 
-            UIController.instance.vignette.DOFade(1, 0.05f);
-            UIController.instance.vignette.DOFade(0, 5);
+            UIController.instance.vignette.DOFade(1, 0.05f).OnComplete(() => { UIController.instance.vignette.DOFade(0, 5); });
         }
     }
 

@@ -89,7 +89,7 @@ public class SkillWindowUI : MonoBehaviour
     {
         Skill newSkill = null;
         // With every weighted skill already equipped there is nothing to pick.
-        if (skillChances.TrueForAll(chance => FindSkill(chance.skill)))
+        if (skillChances.TrueForAll(chance => chance.chance <= 0 || FindSkill(chance.skill)))
         {
             return null;
         }
