@@ -191,10 +191,8 @@ public class Inventory : MonoBehaviour {
             PlayerStats.instance.allAllies[i].additionalItems.RemoveAll(add => add == null);
             PlayerPrefs.SetInt("PlayerAdds" + i, PlayerStats.instance.allAllies[i].additionalItems.Count);
             for (int j = 0; j < PlayerStats.instance.allAllies[i].additionalItems.Count; j++) {
-                if (PlayerStats.instance.allAllies[i].additionalItems[j] != null) {
-                    PlayerStats.instance.allAllies[i].additionalItems[j].SaveItem("playerAdd" + i + j);
-                    PlayerPrefs.SetString("playerAdd" + i + j + "SavePlace", "Items/Level" + ((PlayerStats.instance.allAllies[i].additionalItems[j].tech * 5) - 5) + "/" + PlayerStats.instance.allAllies[i].additionalItems[j].prefabName);
-                }
+                PlayerStats.instance.allAllies[i].additionalItems[j].SaveItem("playerAdd" + i + j);
+                PlayerPrefs.SetString("playerAdd" + i + j + "SavePlace", "Items/Level" + ((PlayerStats.instance.allAllies[i].additionalItems[j].tech * 5) - 5) + "/" + PlayerStats.instance.allAllies[i].additionalItems[j].prefabName);
             }
         }
 

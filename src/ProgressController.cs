@@ -33,30 +33,23 @@ public class ProgressController : MonoBehaviour
                 if (Mathf.RoundToInt(PlayerStats.instance.playerChar.level / 5) == levelItemPrices[i].levelPrice || Mathf.RoundToInt(PlayerStats.instance.playerChar.level / 5) == levelItemPrices[i].levelPrice - 1)
                 {
                     currItemBoxes.Add(levelItemPrices[i].itemBox);
-
-                    // The prefab asset itself is changed, so the rarity range stays on it for
-                    // every later spawn. Max is rare + 1: Rare (2) gives 2 to 3.
-                    levelItemPrices[i].itemBox.itemsMinRare = System.Convert.ToInt32(rare);
-                    levelItemPrices[i].itemBox.itemsMaxRare = System.Convert.ToInt32(rare + 1);
                 }
             }
             else
             {
                 currItemBoxes.Add(levelItemPrices[levelItemPrices.Count-1].itemBox);
-                levelItemPrices[levelItemPrices.Count-1].itemBox.itemsMinRare = System.Convert.ToInt32(rare);
-                levelItemPrices[levelItemPrices.Count-1].itemBox.itemsMaxRare = System.Convert.ToInt32(rare + 1);
             }
         }
 
         // Throws when no entry matched the level, because Random.Range(0, 0) returns 0 on an empty
         // list.
-        Instantiate(currItemBoxes[Random.Range(0, currItemBoxes.Count)]);
+        SpawnBox(currItemBoxes[Random.Range(0, currItemBoxes.Count)], rare);
     }
 
     /// <summary>
     /// A level of -1 or less means "pick by player level". Otherwise the last entry whose
-    /// levelPrice equals level wins, with the rarity range set as above, and nothing spawns if
-    /// none match.
+    /// levelPrice equals level wins, and nothing spawns if none match. Either way the box spawns
+    /// with the requested rarity range.
     /// </summary>
     public void GetItemPrice(LevelItemPrice.MinRareType rare, int level)
     {
@@ -74,15 +67,22 @@ public class ProgressController : MonoBehaviour
 
             if (box != null)
             {
-                box.itemsMinRare = System.Convert.ToInt32(rare);
-                box.itemsMaxRare = System.Convert.ToInt32(rare + 1);
-                Instantiate(box);
+                SpawnBox(box, rare);
             }
         }
         else
         {
             GetItemPrice(rare);
         }
+    }
+
+    private void SpawnBox(ItemBox box, LevelItemPrice.MinRareType rare)
+    {
+        // The prefab asset itself is changed, so the rarity range stays on it for every later
+        // spawn. Max is rare + 1: Rare (2) gives 2 to 3.
+        box.itemsMinRare = System.Convert.ToInt32(rare);
+        box.itemsMaxRare = System.Convert.ToInt32(rare + 1);
+        Instantiate(box);
     }
 
     [System.Serializable]

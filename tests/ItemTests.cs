@@ -18,13 +18,19 @@ public class ItemTests
         Assert.True(UIController.instance.alertInventory.activeSelf);
     }
 
+    /// <summary>A new item in the bag, opened in the item window from its inventory card.</summary>
+    private static Play OpenNewItem(Item prefab)
+    {
+        Play play = new Play().SkipAssistant();
+        Play.Bag.CreateItem(prefab);
+        return play.Do("UIController OpenCharControlPanel").Do("UIController RefreshInventory").Do("ItemUI#6 OnPointerClick");
+    }
+
     [Fact]
     public void EquippingChangesStatsAndUnequippingRestoresThem()
     {
-        Play play = new Play().SkipAssistant();
-        Play.Bag.CreateItem(Content.firstItems[0]);
+        Play play = OpenNewItem(Content.firstItems[0]);
         float attack = Play.Player.attack;
-        play.Do("UIController OpenCharControlPanel").Do("UIController RefreshInventory").Do("ItemUI#6 OnPointerClick");
 
         play.Do("ItemWindowUI EquipItem true");
         Assert.Same(Play.Bag.lastItem, Play.Player.weapon);
@@ -39,10 +45,8 @@ public class ItemTests
     [Fact]
     public void SellingPaysAndRemovesTheItem()
     {
-        Play play = new Play().SkipAssistant();
-        Play.Bag.CreateItem(Content.firstItems[1]);
+        Play play = OpenNewItem(Content.firstItems[1]);
         Item item = Play.Bag.lastItem;
-        play.Do("UIController OpenCharControlPanel").Do("UIController RefreshInventory").Do("ItemUI#6 OnPointerClick");
 
         play.Do("ItemWindowUI RemoveItem");
         Assert.Equal(2500 + item.price + 25 * (item.rare + 1), Play.Stats.money);
