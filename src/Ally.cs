@@ -217,25 +217,15 @@ public class Ally : MonoBehaviour
     /// </summary>
     public void CheckItemStats()
     {
-        float needHp = 0;
-        float needDef = 0;
-        float needAtt = 0;
-        float needSpeed = 0;
-        float needMana = 0;
-        float needCrit = 0;
-        float needCD = 0;
-        float needHpReg = 0;
-        float needManaReg = 0;
-
-        needHp += AddWeaponStat(Item.Stat.StatName.Hp) + AddArmorStat(Item.Stat.StatName.Hp) + AddAdditionalItemsStats(Item.Stat.StatName.Hp);
-        needDef += AddWeaponStat(Item.Stat.StatName.Defence) + AddArmorStat(Item.Stat.StatName.Defence) + AddAdditionalItemsStats(Item.Stat.StatName.Defence);
-        needAtt += AddWeaponStat(Item.Stat.StatName.Attack) + AddArmorStat(Item.Stat.StatName.Attack) + AddAdditionalItemsStats(Item.Stat.StatName.Attack);
-        needMana += AddWeaponStat(Item.Stat.StatName.Mana) + AddArmorStat(Item.Stat.StatName.Mana) + AddAdditionalItemsStats(Item.Stat.StatName.Mana);
-        needSpeed += AddWeaponStat(Item.Stat.StatName.Speed) + AddArmorStat(Item.Stat.StatName.Speed) + AddAdditionalItemsStats(Item.Stat.StatName.Speed);
-        needCrit += AddWeaponStat(Item.Stat.StatName.Crit) + AddArmorStat(Item.Stat.StatName.Crit) + AddAdditionalItemsStats(Item.Stat.StatName.Crit);
-        needCD+= AddWeaponStat(Item.Stat.StatName.CritDamage) + AddArmorStat(Item.Stat.StatName.CritDamage) + AddAdditionalItemsStats(Item.Stat.StatName.CritDamage);
-        needHpReg += AddWeaponStat(Item.Stat.StatName.HpRegen) + AddArmorStat(Item.Stat.StatName.HpRegen) + AddAdditionalItemsStats(Item.Stat.StatName.HpRegen);
-        needManaReg += AddWeaponStat(Item.Stat.StatName.ManaRegen) + AddArmorStat(Item.Stat.StatName.ManaRegen) + AddAdditionalItemsStats(Item.Stat.StatName.ManaRegen);
+        float needHp = AddWeaponStat(Item.Stat.StatName.Hp) + AddArmorStat(Item.Stat.StatName.Hp) + AddAdditionalItemsStats(Item.Stat.StatName.Hp);
+        float needDef = AddWeaponStat(Item.Stat.StatName.Defence) + AddArmorStat(Item.Stat.StatName.Defence) + AddAdditionalItemsStats(Item.Stat.StatName.Defence);
+        float needAtt = AddWeaponStat(Item.Stat.StatName.Attack) + AddArmorStat(Item.Stat.StatName.Attack) + AddAdditionalItemsStats(Item.Stat.StatName.Attack);
+        float needMana = AddWeaponStat(Item.Stat.StatName.Mana) + AddArmorStat(Item.Stat.StatName.Mana) + AddAdditionalItemsStats(Item.Stat.StatName.Mana);
+        float needSpeed = AddWeaponStat(Item.Stat.StatName.Speed) + AddArmorStat(Item.Stat.StatName.Speed) + AddAdditionalItemsStats(Item.Stat.StatName.Speed);
+        float needCrit = AddWeaponStat(Item.Stat.StatName.Crit) + AddArmorStat(Item.Stat.StatName.Crit) + AddAdditionalItemsStats(Item.Stat.StatName.Crit);
+        float needCD = AddWeaponStat(Item.Stat.StatName.CritDamage) + AddArmorStat(Item.Stat.StatName.CritDamage) + AddAdditionalItemsStats(Item.Stat.StatName.CritDamage);
+        float needHpReg = AddWeaponStat(Item.Stat.StatName.HpRegen) + AddArmorStat(Item.Stat.StatName.HpRegen) + AddAdditionalItemsStats(Item.Stat.StatName.HpRegen);
+        float needManaReg = AddWeaponStat(Item.Stat.StatName.ManaRegen) + AddArmorStat(Item.Stat.StatName.ManaRegen) + AddAdditionalItemsStats(Item.Stat.StatName.ManaRegen);
 
         if (this == PlayerStats.instance.playerChar)
         {
@@ -274,9 +264,9 @@ public class Ally : MonoBehaviour
             speed = speedAlly + Mathf.Ceil(needSpeed);
             critChance = critChanceAlly + Mathf.Ceil(needCrit);
             critDamage = critDamageAlly + Mathf.Ceil(needCD);
-            // level / 5 is integer division, so it rounds down before CeilToInt. Example: rare 2,
-            // stars 1, level 12 gives 1 + 5*2 + 2 = 13.
-            allyCost = (1 + ((rare *rare+1) * (stars * stars+1) + Mathf.CeilToInt(level / 5)));
+            // level / 5 is integer division, so it rounds down. Example: rare 2, stars 1, level 12
+            // gives 1 + 5*2 + 2 = 13.
+            allyCost = (1 + ((rare *rare+1) * (stars * stars+1) + level / 5));
             if (hp > hpMax)
             {
                 hp = hpMax;

@@ -723,8 +723,7 @@ public class Battle : MonoBehaviour
 
     public void ShowText(string newText, Color color, int fontSize, Vector3 pos)
     {
-        var gameText = Resources.Load<GameText>("GameText");
-        Instantiate<GameText>(gameText, pos + new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(-0.1f, 0.1f)), Quaternion.identity).CreateText(newText, color, fontSize);
+        Instantiate(Resources.Load<GameText>("GameText"), pos + new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(-0.1f, 0.1f)), Quaternion.identity).CreateText(newText, color, fontSize);
     }
 
     public void EnableAutoBattle(Toggle toggle)

@@ -82,9 +82,9 @@ public class Enemy : MonoBehaviour {
         if (level < 1) {
             level = 1;
         }
-        maxHp = (float)System.Math.Round((double)((maxHp * level * level + 6 * level * level)*Random.Range(0.75f,1.25f) * (dif + 1f)), 1);
-        def = (float)System.Math.Round((double)(def + (def / 8) * level * level * Random.Range(0.75f, 1.25f) * (dif + 1f)), 1);
-        attack = (float)System.Math.Round((double)(attack + (attack / 15) * level * level * Random.Range(0.75f, 1.25f) * (dif + 1f)), 1);
+        maxHp = (float)System.Math.Round((maxHp * level * level + 6 * level * level)*Random.Range(0.75f,1.25f) * (dif + 1f), 1);
+        def = (float)System.Math.Round(def + (def / 8) * level * level * Random.Range(0.75f, 1.25f) * (dif + 1f), 1);
+        attack = (float)System.Math.Round(attack + (attack / 15) * level * level * Random.Range(0.75f, 1.25f) * (dif + 1f), 1);
         hp = maxHp;
         power = Mathf.CeilToInt((((maxHp * 1f) + (def * 3) + (attack * 2) + (speed * 10) + (attack * 5 * (1 + (critChance/100)*2))))/20f);
     }
@@ -120,12 +120,12 @@ public class Enemy : MonoBehaviour {
     }
 
     public void GenerateName() {
-        string Name = "";
+        string generatedName = "";
         for (int i = 0; i < variations.Count; i++) {
-            Name = Name + variations[i].GetVariation() + " ";
+            generatedName = generatedName + variations[i].GetVariation() + " ";
         }
 
-        enemyName = Name;
+        enemyName = generatedName;
     }
 
     public void UseSkill(BattleHero currEnemy) {

@@ -28,10 +28,10 @@ public class GameText : MonoBehaviour
         transform.position += transform.up * Speed * Time.deltaTime;
     }
 
-    public void CreateText(string Text, Color TColor, int FSize)
+    public void CreateText(string text, Color color, int fontSize)
     {
-        GetComponent<TextMesh>().text = Text;
-        GetComponent<TextMesh>().color = TColor;
-        GetComponent<TextMesh>().fontSize = FSize;
+        GetComponent<TextMesh>().text = text;
+        GetComponent<TextMesh>().color = color;
+        GetComponent<TextMesh>().fontSize = fontSize;
     }
 }

@@ -103,8 +103,8 @@ public class OldBattle : MonoBehaviour
     {
         // Both loops run for the whole life of the component, also outside a fight. With empty
         // status lists they do nothing.
-        StartCoroutine(StatuseUpdater());
-        StartCoroutine(ActivateStatuseEffect());
+        StartCoroutine(StatusUpdater());
+        StartCoroutine(ActivateStatusEffect());
     }
 
     private void Update()
@@ -120,7 +120,7 @@ public class OldBattle : MonoBehaviour
     /// Counts down each status every frame. A status is dropped on the first frame after its
     /// lifeTime goes below zero.
     /// </summary>
-    IEnumerator StatuseUpdater()
+    IEnumerator StatusUpdater()
     {
         while(true)
         {
@@ -163,7 +163,7 @@ public class OldBattle : MonoBehaviour
     /// Ticks once a second. Heal gives 5% of max HP per level and Poison takes 2.5%. Level is count
     /// + 1, so count 0 gives 5% or 2.5%, and count 2 gives 15% or 7.5% each second.
     /// </summary>
-    IEnumerator ActivateStatuseEffect()
+    IEnumerator ActivateStatusEffect()
     {
         while(true)
         {
@@ -173,13 +173,13 @@ public class OldBattle : MonoBehaviour
             {
                 if (enemyStatuses[i].type == BattleStatus.StatusType.Heal)
                 {
-                    if(!(currEnemy == null))
+                    if(currEnemy != null)
                         currEnemy.Heal(currEnemy.maxHp * 0.05f * (enemyStatuses[i].count + 1));
                 }
 
                 if (enemyStatuses[i].type == BattleStatus.StatusType.Poison)
                 {
-                    if (!(currEnemy == null))
+                    if (currEnemy != null)
                         currEnemy.hp -= (currEnemy.maxHp * 0.025f * (enemyStatuses[i].count + 1));
                     Debug.Log("DAMAGE");
                 }
@@ -462,7 +462,7 @@ public class OldBattle : MonoBehaviour
 
     public void ShowEnemy()
     {
-        if(!(currEnemy == null))
+        if(currEnemy != null)
             UIController.instance.enemySprite.sprite = currEnemy.enemySprite;
         UIController.instance.enemySprite.DOColor(Color.white, 0.3f);
         UIController.instance.enemySprite.DOFade(1, 0.5f);
@@ -487,7 +487,7 @@ public class OldBattle : MonoBehaviour
     public void AddStatuses(List<BattleStatus> newStatuses, bool isPlayer)
     {
         // Accept flag for the status being checked. Only the enemy branch rolls it against chance.
-        bool lol = true;
+        bool canAdd = true;
 
         if(!isPlayer)
         {
@@ -497,9 +497,9 @@ public class OldBattle : MonoBehaviour
                 // chance is 0 to 100. Example: chance 30 passes when the roll is below 30, about
                 // 30% of the time.
                 if (newStatuses[i].chance > Random.Range(0, 100))
-                    lol = true;
+                    canAdd = true;
                 else
-                    lol = false;
+                    canAdd = false;
 
                 if(GetStatus(BattleStatus.StatusType.Immunity, false))
                 {
@@ -510,7 +510,7 @@ public class OldBattle : MonoBehaviour
                         newStatuses[i].type == BattleStatus.StatusType.BreakArmor ||
                         newStatuses[i].type == BattleStatus.StatusType.AntiBuff)
                     {
-                        lol = false;
+                        canAdd = false;
                         
                     }
                 }
@@ -526,7 +526,7 @@ public class OldBattle : MonoBehaviour
                         newStatuses[i].type == BattleStatus.StatusType.UpArmor || 
                         newStatuses[i].type == BattleStatus.StatusType.UpAttack)
                     {
-                        lol = false;
+                        canAdd = false;
                         
                     }
                 }
@@ -537,7 +537,7 @@ public class OldBattle : MonoBehaviour
                     if (newStatuses[i].type == BattleStatus.StatusType.Stun ||
                         newStatuses[i].type == BattleStatus.StatusType.Poison)
                     {
-                        lol = false;
+                        canAdd = false;
                     }
                 }
 
@@ -546,11 +546,11 @@ public class OldBattle : MonoBehaviour
                     Debug.Log("FINDED");
                     if (newStatuses[i].type == BattleStatus.StatusType.Stun)
                     {
-                        lol = false;
+                        canAdd = false;
                     }
                 }
 
-                if (lol == true)
+                if (canAdd)
                 {
                     // If the enemy already has this type, the new lifeTime is added to the old one
                     // and the level goes up by one. Otherwise, and for every Poison, a new entry
@@ -565,9 +565,9 @@ public class OldBattle : MonoBehaviour
                         // A copy is stored, so later stacking does not change the caller's list.
                         enemyStatuses.Add(new BattleStatus(newStatuses[i].type, newStatuses[i].lifeTime, newStatuses[i].count));
 
-                        StatusIndicatorUI newtStatusIndicator = Instantiate(statusPrefab);
-                        newtStatusIndicator.GetComponent<RectTransform>().parent = enemyIndicatorAncor;
-                        newtStatusIndicator.GetComponent<RectTransform>().localScale = new Vector2(1, 1);
+                        StatusIndicatorUI newStatusIndicator = Instantiate(statusPrefab);
+                        newStatusIndicator.GetComponent<RectTransform>().parent = enemyIndicatorAncor;
+                        newStatusIndicator.GetComponent<RectTransform>().localScale = new Vector2(1, 1);
                     }
                 }
                 
@@ -578,7 +578,7 @@ public class OldBattle : MonoBehaviour
         {
             for (int i = 0; i < newStatuses.Count; i++)
             {
-                lol = true;
+                canAdd = true;
                 if (GetStatus(BattleStatus.StatusType.Immunity, true))
                 {
                     if (newStatuses[i].type == BattleStatus.StatusType.BreakAttack ||
@@ -588,7 +588,7 @@ public class OldBattle : MonoBehaviour
                         newStatuses[i].type == BattleStatus.StatusType.BreakArmor ||
                         newStatuses[i].type == BattleStatus.StatusType.AntiBuff)
                     {
-                        lol = false;
+                        canAdd = false;
                        
                     }
                 }
@@ -604,12 +604,12 @@ public class OldBattle : MonoBehaviour
                         newStatuses[i].type == BattleStatus.StatusType.UpArmor ||
                         newStatuses[i].type == BattleStatus.StatusType.UpAttack)
                     {
-                        lol = false;
+                        canAdd = false;
                         
                     }
                 }
 
-                if (lol == true)
+                if (canAdd)
                 {
                     // For the player, an existing status of this type (Poison aside) gets its
                     // lifeTime reset, not extended. A failure there is only logged.
@@ -630,12 +630,12 @@ public class OldBattle : MonoBehaviour
                     {
                         playerStatuses.Add(new BattleStatus(newStatuses[i].type, newStatuses[i].lifeTime, newStatuses[i].count));
 
-                        StatusIndicatorUI newtStatusIndicator = Instantiate(statusPrefab);
-                        newtStatusIndicator.GetComponent<RectTransform>().parent = playerIndicatorAncor;
-                        newtStatusIndicator.GetComponent<RectTransform>().localScale = new Vector2(1, 1);
+                        StatusIndicatorUI newStatusIndicator = Instantiate(statusPrefab);
+                        newStatusIndicator.GetComponent<RectTransform>().parent = playerIndicatorAncor;
+                        newStatusIndicator.GetComponent<RectTransform>().localScale = new Vector2(1, 1);
 
                         // Stun removes all attack buttons and locks the skills until
-                        // StatuseUpdater takes the Stun away.
+                        // StatusUpdater takes the Stun away.
                         if(newStatuses[i].type == BattleStatus.StatusType.Stun)
                         {
                             UIController.instance.DeleteAllAttackButtons();
@@ -655,7 +655,7 @@ public class OldBattle : MonoBehaviour
     /// </summary>
     public void SkillDamage(float attackPower, List<BattleStatus> statuses = null, int addedCombo = 0, float addedCrit = 0, bool ignoreDefence = false, float vampireCount = 0)
     {
-        bool isCritial = false;
+        bool isCritical = false;
 
         if(statuses != null)
         {
@@ -669,7 +669,7 @@ public class OldBattle : MonoBehaviour
         if (Random.Range(0, 100) <= player.critChance + addedCrit)
         {
             damage *= (1 + player.critDamage / 100f);
-            isCritial = true;
+            isCritical = true;
         }
 
         if(!ignoreDefence)
@@ -732,7 +732,7 @@ public class OldBattle : MonoBehaviour
             UIController.instance.enemySprite.DOColor(Color.red, 0.05f);
             UIController.instance.enemySprite.DOColor(Color.white, 0.05f);
 
-            if (isCritial == false)
+            if (!isCritical)
                 ShowText(Mathf.Round(damage).ToString(), Color.red, 75, pos);
             else
                 ShowText(Mathf.Round(damage).ToString() + " CRITICAL HIT!", Color.magenta, 175, pos);
@@ -758,13 +758,13 @@ public class OldBattle : MonoBehaviour
         {
             if (hit)
             {
-                bool isCritial = false;
+                bool isCritical = false;
                 float damage = player.attack * Random.Range(0.8f, 1.2f) * (1 + combo / 100f) * GetEffectModify(BattleStatus.StatusType.UpAttack, true) * GetEffectModify(BattleStatus.StatusType.BreakAttack, true);
 
                 if (Random.Range(0, 100) <= player.critChance)
                 {
                     damage *= (1 + player.critDamage / 100f);
-                    isCritial = true;
+                    isCritical = true;
                 }
 
 
@@ -809,7 +809,7 @@ public class OldBattle : MonoBehaviour
                     UIController.instance.enemySprite.DOColor(Color.red, 0.05f);
                     UIController.instance.enemySprite.DOColor(Color.white, 0.05f);
 
-                    if (isCritial == false)
+                    if (!isCritical)
                         ShowText(Mathf.Round(damage).ToString(), Color.red, 75, lastDamagePos);
                     else
                         ShowText(Mathf.Round(damage).ToString() + " CRITICAL HIT!", Color.magenta, 175, lastDamagePos);
@@ -905,7 +905,7 @@ public class OldBattle : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets each lifeTime to 0 instead of removing entries. StatuseUpdater then removes them, which
+    /// Sets each lifeTime to 0 instead of removing entries. StatusUpdater then removes them, which
     /// also re-enables the skill buttons after a Stun.
     /// </summary>
     public void CleanAllEffects(bool enemy)

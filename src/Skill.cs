@@ -76,7 +76,7 @@ public class Skill : MonoBehaviour
             manaCost = PlayerStats.instance.playerChar.mana;
         }
         // When the skill is not ready, nothing happens and no mana is spent.
-        if (isReady == true)
+        if (isReady)
         {
             if(skillType == SkillType.Active)
             {
@@ -84,12 +84,11 @@ public class Skill : MonoBehaviour
                 // A stunned player's cast is ignored and does not start the reload.
                 if(!Battle.instance.playerBattle.GetStatus(BattleStatus.StatusType.Stun))
                 {
-                    float cost = manaCost;
-                    if (PlayerStats.instance.playerChar.mana >= cost)
+                    if (PlayerStats.instance.playerChar.mana >= manaCost)
                     {
                         // Mana is taken before the effect, so an effect that reads the player's
                         // mana sees the reduced value.
-                        PlayerStats.instance.UseMana(cost);
+                        PlayerStats.instance.UseMana(manaCost);
 
 
 
@@ -143,7 +142,7 @@ public class Skill : MonoBehaviour
                                 }
                                 if(skillName == "TheWorld")
                                 {
-                                     GameObject effect = Instantiate(useEffect, UIController.instance.enemySprite.rectTransform.position, Quaternion.identity);
+                                    Instantiate(useEffect, UIController.instance.enemySprite.rectTransform.position, Quaternion.identity);
                                     // The time stop starts 2 seconds after the effect spawns, and
                                     // Invoke calls the method by its string name, so renaming
                                     // TimeStop breaks it.
@@ -322,14 +321,14 @@ public class Skill : MonoBehaviour
                                     // Negative statuses are ended by zeroing their lifetime. Each
                                     // one removed heals every ally 5% of max HP, so 3 removed give
                                     // 15%.
-                                    int tmpStatus = 0;
+                                    int removedCount = 0;
                                     for(int i =0; i < Battle.instance.battleAllies.Count; i++)
                                     {
                                         for(int j = 0; j < Battle.instance.battleAllies[i].statuses.Count; j++)
                                         {
                                             if(Battle.instance.battleAllies[i].statuses[j].negative)
                                             {
-                                                tmpStatus++;
+                                                removedCount++;
                                                 Battle.instance.battleAllies[i].statuses[j].lifeTime = 0f;
                                             }
                                         }
@@ -337,7 +336,7 @@ public class Skill : MonoBehaviour
 
                                     for (int k = 0; k < Battle.instance.battleAllies.Count; k++)
                                     {
-                                        Battle.instance.battleAllies[k].Heal(Battle.instance.battleAllies[k].currHeroStats.hpMax * 0.05f * tmpStatus);
+                                        Battle.instance.battleAllies[k].Heal(Battle.instance.battleAllies[k].currHeroStats.hpMax * 0.05f * removedCount);
                                     }
                                     
                                 }
@@ -433,7 +432,7 @@ public class Skill : MonoBehaviour
     /// </summary>
     public void UseSkill(BattleHero currBattleHero)
     {
-        if (isReady == true)
+        if (isReady)
         {
             if (skillType == SkillType.Active)
             {
@@ -593,7 +592,7 @@ public class Skill : MonoBehaviour
         isReady = false;
         reload = 0;
         Debug.Log(skillName + "RELOAD START");
-        while (isReady == false)
+        while (!isReady)
         {
             yield return null;
             reload += Time.deltaTime;
@@ -643,25 +642,25 @@ public class Skill : MonoBehaviour
                 break;
 
             case "BloodStrike":
-                BattleHero tmpHero = null;
+                BattleHero bloodTarget = null;
                 for (int i = 0; i < Battle.instance.battleAllies.Count; i++)
                 {
                     // The first living ally that is not the player is preferred, and FindTarget is
                     // used when none is found.
                     if (!Battle.instance.battleAllies[i].isDead && Battle.instance.battleAllies[i] != Battle.instance.playerBattle)
                     {
-                        tmpHero = Battle.instance.battleAllies[i];
+                        bloodTarget = Battle.instance.battleAllies[i];
                         break;
                     }
                 }
 
-                if(tmpHero == null)
+                if(bloodTarget == null)
                 {
-                    tmpHero = Battle.instance.FindTarget(false);
+                    bloodTarget = Battle.instance.FindTarget(false);
                 }
 
                 // This hit has 30 crit, ignores defence and has a vampire percent of 100.
-                Battle.instance.Attack(user, tmpHero, user.GetAttack() * 2.5f, Vector3.zero, useEffect, statuses, 0, 30f, true, 100f);
+                Battle.instance.Attack(user, bloodTarget, user.GetAttack() * 2.5f, Vector3.zero, useEffect, statuses, 0, 30f, true, 100f);
 
                 break;
 
@@ -676,21 +675,21 @@ public class Skill : MonoBehaviour
                 break;
 
             case "TargetStun":
-                BattleHero tmpHero1 = null;
+                BattleHero stunTarget = null;
                 for (int i = 0; i < Battle.instance.battleAllies.Count; i++)
                 {
                     if (!Battle.instance.battleAllies[i].isDead && Battle.instance.battleAllies[i] != Battle.instance.playerBattle)
                     {
-                        tmpHero1 = Battle.instance.battleAllies[i];
+                        stunTarget = Battle.instance.battleAllies[i];
                         break;
                     }
                 }
 
-                if (tmpHero1 == null)
+                if (stunTarget == null)
                 {
-                    tmpHero1 = Battle.instance.FindTarget(false);
+                    stunTarget = Battle.instance.FindTarget(false);
                 }
-                Battle.instance.Attack(user, tmpHero1, user.GetAttack() * 2f, Vector3.zero, useEffect, statuses);
+                Battle.instance.Attack(user, stunTarget, user.GetAttack() * 2f, Vector3.zero, useEffect, statuses);
                 break;
 
             case "HealAll":
