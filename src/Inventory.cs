@@ -82,26 +82,26 @@ public class Inventory : MonoBehaviour {
     }
 
     public void CreateItem(Item item) {
-        Item currItem = Instantiate(item);
-        currItem.GenerateStats();
-        items.Add(currItem);
-        currItem.transform.parent = transform;
-        currItem.name = "inventory" + items.Count;
-        lastItem = currItem;
+        Item newItem = Instantiate(item);
+        newItem.GenerateStats();
+        items.Add(newItem);
+        newItem.transform.parent = transform;
+        newItem.name = "inventory" + items.Count;
+        lastItem = newItem;
         InfoMessageUI.instance.NewMessage("Получен предмет!");
 
         PlayerStats.instance.SaveGame();
     }
 
     public void CreateItem(Item item, int rare, int maxRare) {
-        Item currItem = Instantiate(item);
-        currItem.minRare = rare;
-        currItem.maxRare = maxRare;
-        currItem.GenerateStats();
-        items.Add(currItem);
-        currItem.transform.parent = transform;
-        currItem.name = "inventory" + items.Count;
-        lastItem = currItem;
+        Item newItem = Instantiate(item);
+        newItem.minRare = rare;
+        newItem.maxRare = maxRare;
+        newItem.GenerateStats();
+        items.Add(newItem);
+        newItem.transform.parent = transform;
+        newItem.name = "inventory" + items.Count;
+        lastItem = newItem;
         InfoMessageUI.instance.NewMessage("Получен предмет!");
         UIController.instance.AddAlert("Item");
         PlayerStats.instance.SaveGame();
@@ -203,9 +203,9 @@ public class Inventory : MonoBehaviour {
 
         try {
             for (int i = 0; i < PlayerPrefs.GetInt("itCount", 0); i++) {
-                var currItem = Instantiate(Resources.Load<Item>(PlayerPrefs.GetString("inventory" + i + "savePlace")));
-                PutItem(currItem);
-                currItem.LoadItem("inventory" + i + currItem.prefabName);
+                var item = Instantiate(Resources.Load<Item>(PlayerPrefs.GetString("inventory" + i + "savePlace")));
+                PutItem(item);
+                item.LoadItem("inventory" + i + item.prefabName);
             }
         } catch {
             InfoMessageUI.instance.NewMessage("Предметы инвентаря сломаны");
@@ -215,21 +215,21 @@ public class Inventory : MonoBehaviour {
             // Each ally loads on its own, so one broken item leaves the others' equipment whole.
             try {
                 if (PlayerPrefs.GetInt("ArmorEquip" + i, 0) == 1) {
-                    var currA = Instantiate(Resources.Load<Item>(PlayerPrefs.GetString("playerArmorSavePlace" + i)));
-                    PlayerStats.instance.allAllies[i].EquipItem(currA);
-                    currA.LoadItem("playerArmor" + i);
+                    var armor = Instantiate(Resources.Load<Item>(PlayerPrefs.GetString("playerArmorSavePlace" + i)));
+                    PlayerStats.instance.allAllies[i].EquipItem(armor);
+                    armor.LoadItem("playerArmor" + i);
                 }
 
                 if (PlayerPrefs.GetInt("WeaponEquip" + i, 0) == 1) {
-                    var currW = Instantiate(Resources.Load<Item>(PlayerPrefs.GetString("playerWeaponSavePlace" + i)));
-                    PlayerStats.instance.allAllies[i].EquipItem(currW);
-                    currW.LoadItem("playerWeapon" + i);
+                    var weapon = Instantiate(Resources.Load<Item>(PlayerPrefs.GetString("playerWeaponSavePlace" + i)));
+                    PlayerStats.instance.allAllies[i].EquipItem(weapon);
+                    weapon.LoadItem("playerWeapon" + i);
                 }
 
                 for (int j = 0; j < PlayerPrefs.GetInt("PlayerAdds" + i, PlayerStats.instance.allAllies[i].additionalItems.Count); j++) {
-                    var currAdd = Instantiate(Resources.Load<Item>(PlayerPrefs.GetString("playerAdd" + i + j + "SavePlace")));
-                    PlayerStats.instance.allAllies[i].EquipItem(currAdd);
-                    currAdd.LoadItem("playerAdd" + i + j);
+                    var accessory = Instantiate(Resources.Load<Item>(PlayerPrefs.GetString("playerAdd" + i + j + "SavePlace")));
+                    PlayerStats.instance.allAllies[i].EquipItem(accessory);
+                    accessory.LoadItem("playerAdd" + i + j);
                 }
             } catch {
                 InfoMessageUI.instance.NewMessage("Предметы персонажа сломаны");

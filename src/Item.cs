@@ -89,18 +89,18 @@ public class Item : MonoBehaviour
             // Rarity bands over 0..1000: 0 at 50%, 1 at 20%, 2 at 15%, 3 at 9%, 4 at 3%, 5 at 3%.
             // The result is then clamped to [minRare, maxRare], so the max bound is applied first
             // and the min bound wins if the two conflict.
-            float _randomRare = Random.Range(0f, 1000f);
-            if (_randomRare < 500)
+            float rareRoll = Random.Range(0f, 1000f);
+            if (rareRoll < 500)
                 rare = 0;
-            if (_randomRare >= 500 && _randomRare < 700)
+            if (rareRoll >= 500 && rareRoll < 700)
                 rare = 1;
-            if (_randomRare >= 700 && _randomRare < 850)
+            if (rareRoll >= 700 && rareRoll < 850)
                 rare = 2;
-            if (_randomRare >= 850 && _randomRare < 940)
+            if (rareRoll >= 850 && rareRoll < 940)
                 rare = 3;
-            if (_randomRare >= 940 && _randomRare < 970)
+            if (rareRoll >= 940 && rareRoll < 970)
                 rare = 4;
-            if (_randomRare >= 970)
+            if (rareRoll >= 970)
                 rare = 5;
             if (rare > maxRare)
                 rare = maxRare;
@@ -133,17 +133,17 @@ public class Item : MonoBehaviour
     /// Returns the main stat's count if it matches; otherwise the first matching extra stat;
     /// otherwise 0.
     /// </summary>
-    public float GetStat(Stat.StatName FindStatName)
+    public float GetStat(Stat.StatName findStatName)
     {
         float finalStat = 0;
 
-        if (mainStat.stat == FindStatName)
+        if (mainStat.stat == findStatName)
             finalStat = mainStat.count;
         else
         {
             for (int i = 0; i < stats.Count; i++)
             {
-                if (stats[i].stat == FindStatName)
+                if (stats[i].stat == findStatName)
                 {
                     finalStat = stats[i].count;
                     break;
@@ -427,57 +427,57 @@ public class Item : MonoBehaviour
 
     public string GetStatInfo(Stat targetStat)
     {
-        string getStatInfo = "";
+        string statInfo = "";
 
         switch (targetStat.stat)
         {
             case Stat.StatName.Attack:
-                getStatInfo = "Атака: " + targetStat.count + "\n";
+                statInfo = "Атака: " + targetStat.count + "\n";
                 break;
             case Stat.StatName.AttackPercent:
-                getStatInfo = "Атака: " + targetStat.count + "%" + "\n";
+                statInfo = "Атака: " + targetStat.count + "%" + "\n";
                 break;
             case Stat.StatName.Crit:
-                getStatInfo = "Шанс крит. удара: " + targetStat.count + "%" + "\n";
+                statInfo = "Шанс крит. удара: " + targetStat.count + "%" + "\n";
                 break;
             case Stat.StatName.CritDamage:
-                getStatInfo = "Крит. урон: " + targetStat.count + "%" + "\n";
+                statInfo = "Крит. урон: " + targetStat.count + "%" + "\n";
                 break;
             case Stat.StatName.Defence:
-                getStatInfo = "Защита: " + targetStat.count + "\n";
+                statInfo = "Защита: " + targetStat.count + "\n";
                 break;
             case Stat.StatName.DefencePercent:
-                getStatInfo = "Защита: " + targetStat.count + "%" + "\n";
+                statInfo = "Защита: " + targetStat.count + "%" + "\n";
                 break;
             case Stat.StatName.Hp:
-                getStatInfo = "Здоровье: " + targetStat.count + "\n";
+                statInfo = "Здоровье: " + targetStat.count + "\n";
                 break;
             case Stat.StatName.HpPercent:
-                getStatInfo = "Здоровье: " + targetStat.count + "%" + "\n";
+                statInfo = "Здоровье: " + targetStat.count + "%" + "\n";
                 break;
             case Stat.StatName.Mana:
-                getStatInfo = "Мана: " + targetStat.count + "\n";
+                statInfo = "Мана: " + targetStat.count + "\n";
                 break;
             case Stat.StatName.ManaPercent:
-                getStatInfo = "Мана: " + targetStat.count + "%" + "\n";
+                statInfo = "Мана: " + targetStat.count + "%" + "\n";
                 break;
             case Stat.StatName.Speed:
-                getStatInfo = "Скорость: " + targetStat.count + "\n";
+                statInfo = "Скорость: " + targetStat.count + "\n";
                 break;
             case Stat.StatName.HpRegen:
-                getStatInfo = "Реген. здоровья: " + targetStat.count + "\n";
+                statInfo = "Реген. здоровья: " + targetStat.count + "\n";
                 break;
             case Stat.StatName.ManaRegen:
-                getStatInfo = "Реген. маны: " + targetStat.count + "\n";
+                statInfo = "Реген. маны: " + targetStat.count + "\n";
                 break;
         }
 
-        return getStatInfo;
+        return statInfo;
     }
 
     public string GetColoredName()
     {
-        string getColoredName = "";
+        string coloredName = "";
         string itemFullName = "";
         // With an empty statName, the stat word and its spacing are left out of the full name.
         if (statName != "")
@@ -494,27 +494,27 @@ public class Item : MonoBehaviour
         switch (rare)
         {
             case 0:
-                getColoredName = "<color=gray>" + itemFullName + "</color>";
+                coloredName = "<color=gray>" + itemFullName + "</color>";
                 break;
             case 1:
-                getColoredName = "<color=green>" + itemFullName + "</color>";
+                coloredName = "<color=green>" + itemFullName + "</color>";
                 break;
             case 2:
-                getColoredName = "<color=#008AE6>" + itemFullName + "</color>";
+                coloredName = "<color=#008AE6>" + itemFullName + "</color>";
                 break;
             case 3:
-                getColoredName = "<color=#8B008B>" + itemFullName + "</color>";
+                coloredName = "<color=#8B008B>" + itemFullName + "</color>";
                 break;
             case 4:
-                getColoredName = "<color=#FF6F18>" + itemFullName + "</color>";
+                coloredName = "<color=#FF6F18>" + itemFullName + "</color>";
                 break;
             case 5:
-                getColoredName = "<color=#FF0000>" + itemFullName + "</color>";
+                coloredName = "<color=#FF0000>" + itemFullName + "</color>";
                 break;
         }
 
 
-        return getColoredName;
+        return coloredName;
     }
 
     /// <summary>
@@ -608,16 +608,15 @@ public class Item : MonoBehaviour
         tech = PlayerPrefs.GetInt(key + "tech");
         rare = PlayerPrefs.GetInt(key + "rare");
 
-        Stat _mainStat = new Stat(PlayerPrefs.GetInt(key + "mainType"));
-        _mainStat.mod = PlayerPrefs.GetFloat(key + "mainMod");
-        mainStat = _mainStat;
+        mainStat = new Stat(PlayerPrefs.GetInt(key + "mainType"));
+        mainStat.mod = PlayerPrefs.GetFloat(key + "mainMod");
 
         int statCount = PlayerPrefs.GetInt(key + "addCount");
         for (int i = 0; i < statCount; i++)
         {
-            Stat _addStat = new Stat(PlayerPrefs.GetInt(key + "addType" + i));
-            _addStat.mod = PlayerPrefs.GetFloat(key + "addMod" + i);
-            SetAddStat(_addStat);
+            Stat addStat = new Stat(PlayerPrefs.GetInt(key + "addType" + i));
+            addStat.mod = PlayerPrefs.GetFloat(key + "addMod" + i);
+            SetAddStat(addStat);
         }
 
         ReloadAllStats();

@@ -35,16 +35,16 @@ public class ItemBox : MonoBehaviour
     {
         Item finalItem = null;
         float maxPercent = 0;
-        float addRandom = 0;
+        float roll = 0;
         float minPercent = 0;
         for (int i = 0; i < itemChances.Count; i++)
         {
             maxPercent = maxPercent + itemChances[i].chance;
         }
-        addRandom = Random.Range(0, maxPercent);
+        roll = Random.Range(0, maxPercent);
         for (int i = 0; i < itemChances.Count; i++)
         {
-            if (itemChances[i].chance > 0 && addRandom <= minPercent + itemChances[i].chance)
+            if (itemChances[i].chance > 0 && roll <= minPercent + itemChances[i].chance)
             {
                 finalItem = itemChances[i].item;
                 break;

@@ -30,7 +30,7 @@ public class ProgressController : MonoBehaviour
             // added once per entry.
             if (PlayerStats.instance.playerChar.level < 50)
             {
-                if (Mathf.RoundToInt(PlayerStats.instance.playerChar.level / 5) == levelItemPrices[i].levelPrice || Mathf.RoundToInt(PlayerStats.instance.playerChar.level / 5) == levelItemPrices[i].levelPrice - 1)
+                if (PlayerStats.instance.playerChar.level / 5 == levelItemPrices[i].levelPrice || PlayerStats.instance.playerChar.level / 5 == levelItemPrices[i].levelPrice - 1)
                 {
                     currItemBoxes.Add(levelItemPrices[i].itemBox);
                 }
@@ -80,8 +80,8 @@ public class ProgressController : MonoBehaviour
     {
         // The prefab asset itself is changed, so the rarity range stays on it for every later
         // spawn. Max is rare + 1: Rare (2) gives 2 to 3.
-        box.itemsMinRare = System.Convert.ToInt32(rare);
-        box.itemsMaxRare = System.Convert.ToInt32(rare + 1);
+        box.itemsMinRare = (int)rare;
+        box.itemsMaxRare = (int)rare + 1;
         Instantiate(box);
     }
 

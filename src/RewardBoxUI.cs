@@ -27,7 +27,7 @@ public class RewardBoxUI : MonoBehaviour
     /// </summary>
     public void ShowReward(QuestPoint.Price currPrice)
     {
-        int _rewardCount = currPrice.priceCount;
+        int shownCount = currPrice.priceCount;
 
         switch (currPrice.priceType)
         {
@@ -49,7 +49,7 @@ public class RewardBoxUI : MonoBehaviour
                 // shows the amount actually received.
                 if (PlayerStats.instance.doubleExpTime > 0)
                 {
-                    _rewardCount *= 2;
+                    shownCount *= 2;
                 }
 
                 rewardIcon.sprite = rewardIcons[2];
@@ -72,7 +72,7 @@ public class RewardBoxUI : MonoBehaviour
 
                 if (PlayerStats.instance.doubleMoneyTime > 0)
                 {
-                    _rewardCount *= 2;
+                    shownCount *= 2;
                 }
 
                 rewardIcon.sprite = rewardIcons[5];
@@ -148,9 +148,9 @@ public class RewardBoxUI : MonoBehaviour
 
         // A count of zero or less leaves the label blank, so item-style rewards can show only an
         // icon.
-        if (_rewardCount > 0)
+        if (shownCount > 0)
         {
-            rewardCount.text = "" + _rewardCount;
+            rewardCount.text = shownCount.ToString();
         }
         else
         {

@@ -154,7 +154,7 @@ public class SkillUnlockBox : MonoBehaviour
                {
                     // A copy is learned rather than the template, so runtime changes to cooldown
                     // and level do not touch the shared asset.
-                    Skill newSkill = (Skill)Instantiate(currSkill);
+                    Skill newSkill = Instantiate(currSkill);
                     PlayerStats.instance.playerChar.LearnSkill(newSkill);
                 }
                else
@@ -163,7 +163,7 @@ public class SkillUnlockBox : MonoBehaviour
                     // learned, so the slot is replaced rather than added to.
                     PlayerStats.instance.playerChar.DeleteSkill(SkillWindowUI.instance.currSkillBox.currSkill);
 
-                    Skill newSkill = (Skill)Instantiate(currSkill);
+                    Skill newSkill = Instantiate(currSkill);
                     PlayerStats.instance.playerChar.LearnSkill(newSkill);
                }
                InfoMessageUI.instance.NewMessage("Умение добавлено!");
