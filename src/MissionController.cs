@@ -196,8 +196,8 @@ public class MissionController : MonoBehaviour
     /// </summary>
     public void LoadMissions()
     {
-        int tempInt = PlayerPrefs.GetInt("mCount");
-        for (int i = 0; i < tempInt; i++)
+        int missionCount = PlayerPrefs.GetInt("mCount");
+        for (int i = 0; i < missionCount; i++)
         {
             // The folder name comes from the saved category string, and loadKey must match a
             // prefab in that folder.
@@ -251,34 +251,34 @@ public class MissionController : MonoBehaviour
     public void RefreshDaily()
     {
         bool repeat = true;
-        int testCount = 0;
+        int index = 0;
 
         while (repeat)
         {
             // Restarts the scan after each removal because MissionEnd changes the list while it is
             // being walked.
-            if (testCount >= missions.Count)
+            if (index >= missions.Count)
             {
-                testCount = 0;
+                index = 0;
                 repeat = false;
             }
             else
             {
-                if (missions[testCount] == null)
+                if (missions[index] == null)
                 {
-                    missions.Remove(missions[testCount]);
-                    testCount = 0;
+                    missions.Remove(missions[index]);
+                    index = 0;
                     continue;
                 }
-                if (missions[testCount].daily)
+                if (missions[index].daily)
                 {
                     // Ending a daily mission drops it and its box, unpaid, then the same index is
                     // checked again.
-                    MissionEnd(missions[testCount]);
+                    MissionEnd(missions[index]);
                     repeat = true;
-                    testCount--;
+                    index--;
                 }
-                testCount++;
+                index++;
             }
         }
 

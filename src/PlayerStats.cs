@@ -64,7 +64,7 @@ public class PlayerStats : MonoBehaviour
 
     void Start()
     {
-        path = Application.persistentDataPath + "/savedFiles/data" + ".json";
+        path = Application.persistentDataPath + "/savedFiles/data.json";
 
         // Loading runs before the coroutines start, but LoadCor itself spans several frames. The
         // timers can tick on default values until it finishes.
@@ -225,22 +225,22 @@ public class PlayerStats : MonoBehaviour
     /// </summary>
     public float GetDoubleCount(bool isExp)
     {
-        float temp = 1;
+        float multiplier = 1;
         if (isExp)
         {
             if (doubleExpTime > 0)
             {
-                temp = 2;
+                multiplier = 2;
             }
         }
         else
         {
             if (doubleMoneyTime > 0)
             {
-                temp = 2;
+                multiplier = 2;
             }
         }
-        return temp;
+        return multiplier;
     }
 
     /// <summary>
@@ -596,14 +596,14 @@ public class PlayerStats : MonoBehaviour
     /// </summary>
     public void AddAlly(Ally newAlly, bool needMessage)
     {
-        Ally temp = Instantiate(newAlly, transform);
+        Ally ally = Instantiate(newAlly, transform);
 
-        allAllies.Add(temp);
-        temp.CheckItemStats();
-        temp.hp = temp.hpMax;
+        allAllies.Add(ally);
+        ally.CheckItemStats();
+        ally.hp = ally.hpMax;
 
         // The name uses the new count, so after removals two allies can share a name.
-        temp.name = "ally" + allAllies.Count;
+        ally.name = "ally" + allAllies.Count;
         if (needMessage)
         {
             NewAllyWindow.instance.AddAlly(newAlly);
@@ -678,9 +678,9 @@ public class PlayerStats : MonoBehaviour
     /// Acts as a toggle. A hero not on the team is added if fewer than 4 members are present, and a
     /// hero already on it is removed. The player character is never placed in teamAlly.
     /// </summary>
-    public void AddTeamAlly(Ally newTeamate)
+    public void AddTeamAlly(Ally newTeammate)
     {
-        if (newTeamate != playerChar)
+        if (newTeammate != playerChar)
         {
             if (teamAlly.Count <= 4)
             {
@@ -688,7 +688,7 @@ public class PlayerStats : MonoBehaviour
 
                 for (int i = 0; i < teamAlly.Count; i++)
                 {
-                    if (teamAlly[i] == newTeamate)
+                    if (teamAlly[i] == newTeammate)
                     {
                         canAddHero = false;
                         break;
@@ -699,12 +699,12 @@ public class PlayerStats : MonoBehaviour
                 {
                     if (teamAlly.Count < 4)
                     {
-                        teamAlly.Add(newTeamate);
+                        teamAlly.Add(newTeammate);
                     }
                 }
                 else
                 {
-                    teamAlly.Remove(newTeamate);
+                    teamAlly.Remove(newTeammate);
                 }
             }
         }
@@ -797,9 +797,7 @@ public class PlayerStats : MonoBehaviour
 
         for(int i = 0; i < playerChar.skills.Count; i++)
         {
-            Save.SkillData temp = new Save.SkillData(playerChar.skills[i].skillName, playerChar.skills[i].level);
-
-            gameData.skills.Add(temp);
+            gameData.skills.Add(new Save.SkillData(playerChar.skills[i].skillName, playerChar.skills[i].level));
 
         }
 
@@ -828,53 +826,49 @@ public class PlayerStats : MonoBehaviour
         gameData.allies.Clear();
         for (int i = 0; i < allAllies.Count; i++)
         {
-            Save.AllyData temp = new Save.AllyData(allAllies[i].funName, allAllies[i].level, allAllies[i].exp, allAllies[i].expMax, allAllies[i].stars);
+            Save.AllyData allyData = new Save.AllyData(allAllies[i].funName, allAllies[i].level, allAllies[i].exp, allAllies[i].expMax, allAllies[i].stars);
             if (allAllies[i].weapon != null)
-                temp.weapon = new Save.ItemData(allAllies[i].weapon.itemName, "Items/Level" + (allAllies[i].weapon.tech * 5 - 5) + "/" + allAllies[i].weapon.prefabName,
+                allyData.weapon = new Save.ItemData(allAllies[i].weapon.itemName, "Items/Level" + (allAllies[i].weapon.tech * 5 - 5) + "/" + allAllies[i].weapon.prefabName,
     allAllies[i].weapon.level, allAllies[i].weapon.tech, allAllies[i].weapon.rare, allAllies[i].weapon.mainStat, allAllies[i].weapon.stats, allAllies[i].weapon.rareName, allAllies[i].weapon.lastName, allAllies[i].weapon.statName);
 
             if (allAllies[i].armor != null)
-                temp.armor = new Save.ItemData(allAllies[i].armor.itemName, "Items/Level" + (allAllies[i].armor.tech * 5 - 5) + "/" + allAllies[i].armor.prefabName,
+                allyData.armor = new Save.ItemData(allAllies[i].armor.itemName, "Items/Level" + (allAllies[i].armor.tech * 5 - 5) + "/" + allAllies[i].armor.prefabName,
     allAllies[i].armor.level, allAllies[i].armor.tech, allAllies[i].armor.rare, allAllies[i].armor.mainStat, allAllies[i].armor.stats, allAllies[i].armor.rareName, allAllies[i].armor.lastName, allAllies[i].armor.statName);
 
             if (allAllies[i].additionalItems.Count > 0)
             {
                 for (int k = 0; k < allAllies[i].additionalItems.Count; k++)
-                    temp.additionalItems.Add(new Save.ItemData(allAllies[i].additionalItems[k].itemName, "Items/Level" + (allAllies[i].additionalItems[k].tech * 5 - 5) + "/" + allAllies[i].additionalItems[k].prefabName,
+                    allyData.additionalItems.Add(new Save.ItemData(allAllies[i].additionalItems[k].itemName, "Items/Level" + (allAllies[i].additionalItems[k].tech * 5 - 5) + "/" + allAllies[i].additionalItems[k].prefabName,
     allAllies[i].additionalItems[k].level, allAllies[i].additionalItems[k].tech, allAllies[i].additionalItems[k].rare, allAllies[i].additionalItems[k].mainStat, allAllies[i].additionalItems[k].stats, allAllies[i].additionalItems[k].rareName, allAllies[i].additionalItems[k].lastName, allAllies[i].additionalItems[k].statName));
             }
 
-            gameData.allies.Add(temp);
+            gameData.allies.Add(allyData);
 
         }
 
         gameData.InventoryItems.Clear();
         for (int i = 0; i < inventory.items.Count; i++)
         {
-            Save.ItemData temp = new Save.ItemData(inventory.items[i].itemName, "Items/Level" + (inventory.items[i].tech * 5 - 5) + "/" + inventory.items[i].prefabName,
-  inventory.items[i].level, inventory.items[i].tech, inventory.items[i].rare, inventory.items[i].mainStat, inventory.items[i].stats, inventory.items[i].rareName, inventory.items[i].lastName, inventory.items[i].statName);
-            gameData.InventoryItems.Add(temp);
+            gameData.InventoryItems.Add(new Save.ItemData(inventory.items[i].itemName, "Items/Level" + (inventory.items[i].tech * 5 - 5) + "/" + inventory.items[i].prefabName,
+  inventory.items[i].level, inventory.items[i].tech, inventory.items[i].rare, inventory.items[i].mainStat, inventory.items[i].stats, inventory.items[i].rareName, inventory.items[i].lastName, inventory.items[i].statName));
         }
 
         gameData.allStories.Clear();
         for (int i = 0; i < storyUI.allStories.Count; i++)
         {
-            Save.StoryData temp = new Save.StoryData(storyUI.allStories[i].storyPartID, storyUI.allStories[i].currMission);
-            gameData.allStories.Add(temp);
+            gameData.allStories.Add(new Save.StoryData(storyUI.allStories[i].storyPartID, storyUI.allStories[i].currMission));
         }
 
         gameData.missions.Clear();
         for (int i = 0; i < missionController.missions.Count; i++)
         {
-            Save.MissionData temp = new Save.MissionData(missionController.missions[i].missionCategory.ToString(), missionController.missions[i].progress, missionController.missions[i].loadName, "Mission/" + missionController.missions[i].missionCategory.ToString() + "/" + missionController.missions[i].loadName);
-            gameData.missions.Add(temp);
+            gameData.missions.Add(new Save.MissionData(missionController.missions[i].missionCategory.ToString(), missionController.missions[i].progress, missionController.missions[i].loadName, "Mission/" + missionController.missions[i].missionCategory.ToString() + "/" + missionController.missions[i].loadName));
         }
 
         gameData.skillUnlocks.Clear();
         for (int i = 0; i < skillWindow.skillUnlockBoxUI.Count; i++)
         {
-            Save.SkillUnlockData temp = new Save.SkillUnlockData(skillWindow.skillUnlockBoxUI[i].skillUnlockID, skillWindow.skillUnlockBoxUI[i].unlocked);
-            gameData.skillUnlocks.Add(temp);
+            gameData.skillUnlocks.Add(new Save.SkillUnlockData(skillWindow.skillUnlockBoxUI[i].skillUnlockID, skillWindow.skillUnlockBoxUI[i].unlocked));
         }
 
         gameData.adsReward.Clear();
@@ -949,9 +943,9 @@ public class PlayerStats : MonoBehaviour
         {
             for (int i = 0; i < gameData.skills.Count; i++)
             {
-                Skill temp = Instantiate(Resources.Load<Skill>("Skills/" + gameData.skills[i].name));
-                temp.level = gameData.skills[i].lvl;
-                playerChar.LearnSkill(temp);
+                Skill skill = Instantiate(Resources.Load<Skill>("Skills/" + gameData.skills[i].name));
+                skill.level = gameData.skills[i].lvl;
+                playerChar.LearnSkill(skill);
             }
 
             for (int i = 0; i < gameData.skillUnlocks.Count; i++)
@@ -1052,10 +1046,10 @@ public class PlayerStats : MonoBehaviour
         {
             for (int i = 0; i < gameData.InventoryItems.Count; i++)
             {
-                Item tempItem = Instantiate(Resources.Load<Item>(gameData.InventoryItems[i].prefabPath));
+                Item loadedItem = Instantiate(Resources.Load<Item>(gameData.InventoryItems[i].prefabPath));
 
-                tempItem.LoadItem(gameData.InventoryItems[i].name, gameData.InventoryItems[i].lvl, gameData.InventoryItems[i].tech, gameData.InventoryItems[i].rare, gameData.InventoryItems[i].mainStat, gameData.InventoryItems[i].addStats, gameData.InventoryItems[i].rareName, gameData.InventoryItems[i].lastName, gameData.InventoryItems[i].statName);
-                inventory.PutItem(tempItem);
+                loadedItem.LoadItem(gameData.InventoryItems[i].name, gameData.InventoryItems[i].lvl, gameData.InventoryItems[i].tech, gameData.InventoryItems[i].rare, gameData.InventoryItems[i].mainStat, gameData.InventoryItems[i].addStats, gameData.InventoryItems[i].rareName, gameData.InventoryItems[i].lastName, gameData.InventoryItems[i].statName);
+                inventory.PutItem(loadedItem);
             }
 
             for (int i = 0; i < gameData.allies.Count; i++)
@@ -1065,26 +1059,26 @@ public class PlayerStats : MonoBehaviour
                 // allies.
                 if (gameData.allies[i].weapon.prefabPath != "")
                 {
-                    Item tempItem = Instantiate(Resources.Load<Item>(gameData.allies[i].weapon.prefabPath));
+                    Item loadedItem = Instantiate(Resources.Load<Item>(gameData.allies[i].weapon.prefabPath));
 
-                    tempItem.LoadItem(gameData.allies[i].weapon.name, gameData.allies[i].weapon.lvl, gameData.allies[i].weapon.tech, gameData.allies[i].weapon.rare, gameData.allies[i].weapon.mainStat, gameData.allies[i].weapon.addStats, gameData.allies[i].weapon.rareName, gameData.allies[i].weapon.lastName, gameData.allies[i].weapon.statName);
-                    allAllies[i].EquipItem(tempItem);
+                    loadedItem.LoadItem(gameData.allies[i].weapon.name, gameData.allies[i].weapon.lvl, gameData.allies[i].weapon.tech, gameData.allies[i].weapon.rare, gameData.allies[i].weapon.mainStat, gameData.allies[i].weapon.addStats, gameData.allies[i].weapon.rareName, gameData.allies[i].weapon.lastName, gameData.allies[i].weapon.statName);
+                    allAllies[i].EquipItem(loadedItem);
                 }
                 if (gameData.allies[i].armor.prefabPath != "")
                 {
-                    Item tempItem = Instantiate(Resources.Load<Item>(gameData.allies[i].armor.prefabPath));
+                    Item loadedItem = Instantiate(Resources.Load<Item>(gameData.allies[i].armor.prefabPath));
 
-                    tempItem.LoadItem(gameData.allies[i].armor.name, gameData.allies[i].armor.lvl, gameData.allies[i].armor.tech, gameData.allies[i].armor.rare, gameData.allies[i].armor.mainStat, gameData.allies[i].armor.addStats, gameData.allies[i].armor.rareName, gameData.allies[i].armor.lastName, gameData.allies[i].armor.statName);
-                    allAllies[i].EquipItem(tempItem);
+                    loadedItem.LoadItem(gameData.allies[i].armor.name, gameData.allies[i].armor.lvl, gameData.allies[i].armor.tech, gameData.allies[i].armor.rare, gameData.allies[i].armor.mainStat, gameData.allies[i].armor.addStats, gameData.allies[i].armor.rareName, gameData.allies[i].armor.lastName, gameData.allies[i].armor.statName);
+                    allAllies[i].EquipItem(loadedItem);
                 }
 
                 for (int k = 0; k < gameData.allies[i].additionalItems.Count; k++)
                 {
-                    Item tempItem = Instantiate(Resources.Load<Item>(gameData.allies[i].additionalItems[k].prefabPath));
+                    Item loadedItem = Instantiate(Resources.Load<Item>(gameData.allies[i].additionalItems[k].prefabPath));
 
-                    tempItem.LoadItem(gameData.allies[i].additionalItems[k].name, gameData.allies[i].additionalItems[k].lvl, gameData.allies[i].additionalItems[k].tech, gameData.allies[i].additionalItems[k].rare, gameData.allies[i].additionalItems[k].mainStat, gameData.allies[i].additionalItems[k].addStats, gameData.allies[i].additionalItems[k].rareName, gameData.allies[i].additionalItems[k].lastName, gameData.allies[i].additionalItems[k].statName);
+                    loadedItem.LoadItem(gameData.allies[i].additionalItems[k].name, gameData.allies[i].additionalItems[k].lvl, gameData.allies[i].additionalItems[k].tech, gameData.allies[i].additionalItems[k].rare, gameData.allies[i].additionalItems[k].mainStat, gameData.allies[i].additionalItems[k].addStats, gameData.allies[i].additionalItems[k].rareName, gameData.allies[i].additionalItems[k].lastName, gameData.allies[i].additionalItems[k].statName);
 
-                    allAllies[i].EquipItem(tempItem);
+                    allAllies[i].EquipItem(loadedItem);
                 }
             }
         }
@@ -1111,8 +1105,7 @@ public class PlayerStats : MonoBehaviour
             {
                 // Mission prefabs live under "Mission/<category>/<loadName>", the path SaveCor
                 // builds.
-                Mission temp = Instantiate(Resources.Load<Mission>(gameData.missions[i].missionPrefab));
-                temp.AddProgress(gameData.missions[i].progress);
+                Instantiate(Resources.Load<Mission>(gameData.missions[i].missionPrefab)).AddProgress(gameData.missions[i].progress);
             }
         }
         catch
@@ -1211,11 +1204,11 @@ public void AddEnergy(int energyCount)
     /// Adds energy only while below energyMax and clamps the result to the cap. AddEnergy and
     /// AdsEnergy, by contrast, can push energy past energyMax.
     /// </summary>
-    public void BaseTimeLapse(int TimeCount)
+    public void BaseTimeLapse(int timeCount)
     {
         if (energy < energyMax)
         {
-            energy += TimeCount;
+            energy += timeCount;
 
             if(energy > energyMax)
             {
@@ -1281,11 +1274,11 @@ public void AddEnergy(int energyCount)
             }
             if(timeLap > 0)
             {
-                // timeLap / 3 is integer division, so the rounding has no effect. For example, 10
-                // minutes gives 3 energy, and 1 or 2 minutes gives none.
-                if((int)Mathf.Round((float)(timeLap / 3)) > 0)
+                // timeLap / 3 is integer division. For example, 10 minutes gives 3 energy, and 1 or
+                // 2 minutes gives none.
+                if(timeLap / 3 > 0)
                 {
-                    BaseTimeLapse((int)Mathf.Round((float)(timeLap / 3)));
+                    BaseTimeLapse(timeLap / 3);
                 }
                 Debug.Log(timeLap + "Minutes Offline");
             }
@@ -1308,9 +1301,7 @@ public void AddEnergy(int energyCount)
     {
         reserveData = gameData;
 
-        string json;
-
-        json = JsonUtility.ToJson(reserveData, true);
+        string json = JsonUtility.ToJson(reserveData, true);
 
         File.WriteAllText("reserve", json);
     }
@@ -1340,15 +1331,13 @@ public void AddEnergy(int energyCount)
     {
         try
         {
-            string json;
+            string json = JsonUtility.ToJson(gameData, true);
 
-            json = JsonUtility.ToJson(gameData, true);
+            string encoded = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(json));
 
-            string enc = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(json));
+            WriteJsonToExternalResource("data.json", encoded);
 
-            WriteJsonToExternalResource("data.json", enc);
-
-            UnityEngine.PlayerPrefs.SetString("sum", GetHash(enc));
+            PlayerPrefs.SetString("sum", GetHash(encoded));
         }
         catch
         {
@@ -1362,14 +1351,14 @@ public void AddEnergy(int energyCount)
     /// </summary>
     public string GetHash(string encodeText)
     {
-        string dec;
+        string hash;
 
-        using (System.Security.Cryptography.MD5 x = System.Security.Cryptography.MD5.Create())
+        using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
         {
-            dec = BitConverter.ToString(x.ComputeHash(Encoding.UTF8.GetBytes(encodeText))).Replace("-", String.Empty);
+            hash = BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(encodeText))).Replace("-", String.Empty);
         }
 
-        return dec;
+        return hash;
     }
 
     /// <summary>
@@ -1386,7 +1375,7 @@ public void AddEnergy(int energyCount)
 
         // The true flag only affects GetPreamble. GetBytes writes no byte order mark, so the file
         // holds plain ASCII Base64.
-        Byte[] message = new System.Text.UTF8Encoding(true).GetBytes(content);
+        byte[] message = new System.Text.UTF8Encoding(true).GetBytes(content);
         stream.Write(message, 0, message.Length);
         stream.Close();
     }
@@ -1404,16 +1393,16 @@ public void AddEnergy(int energyCount)
             return null;
         }
 
-        string readedJson = "";
-        StreamReader r = new StreamReader(path);
+        string content = "";
+        StreamReader reader = new StreamReader(path);
 
         // ReadLine drops line breaks. This is harmless because the Base64 written by SerializeData
         // is a single line.
-        while (!r.EndOfStream)
+        while (!reader.EndOfStream)
         {
-            readedJson += r.ReadLine();
-        } r.Close(); // Закрываем поток
-        return readedJson;
+            content += reader.ReadLine();
+        } reader.Close(); // Закрываем поток
+        return content;
     }
 
     /// <summary>
@@ -1431,10 +1420,10 @@ public void AddEnergy(int energyCount)
             // The PlayerPrefs "sum" value is the MD5 of the Base64 text written by SerializeData.
             if (PlayerPrefs.GetString("sum") != "")
             {
-                byte[] tmp = System.Convert.FromBase64String(json);
-                string data = System.Text.Encoding.UTF8.GetString(tmp);
+                byte[] bytes = Convert.FromBase64String(json);
+                string data = Encoding.UTF8.GetString(bytes);
 
-                UnityEngine.Debug.Log(data);
+                Debug.Log(data);
                 // A file that decodes to empty text counts as no save and starts a new game.
                 if (data != null && data != "")
                 {
@@ -1449,10 +1438,10 @@ public void AddEnergy(int energyCount)
             }
             else
             {
-                byte[] tmp = System.Convert.FromBase64String(json);
-                string data = System.Text.Encoding.UTF8.GetString(tmp);
+                byte[] bytes = Convert.FromBase64String(json);
+                string data = Encoding.UTF8.GetString(bytes);
                 
-                UnityEngine.Debug.Log(data);
+                Debug.Log(data);
                 if(data != null && data != "")
                 {
                     gameData = JsonUtility.FromJson<Save>(data);
@@ -1467,7 +1456,7 @@ public void AddEnergy(int energyCount)
         }
         catch
         {
-            UnityEngine.Debug.Log("NO DATA FILE");
+            Debug.Log("NO DATA FILE");
             NewGame();
         }
     }

@@ -59,8 +59,8 @@ public class QuestController : MonoBehaviour
 
         if (activeQuests.Count < maxQuests)
         {
-            // If every chance is zero, SearchItem returns null and Instantiate throws.
-            var newQuest = Instantiate(SearchItem(), new Vector3(Random.Range(-1.25f, 1.25f), Random.Range(-3, 3.5f)), Quaternion.identity);
+            // If every chance is zero, SearchQuest returns null and Instantiate throws.
+            var newQuest = Instantiate(SearchQuest(), new Vector3(Random.Range(-1.25f, 1.25f), Random.Range(-3, 3.5f)), Quaternion.identity);
 
             activeQuests.Add(newQuest);
 
@@ -108,12 +108,12 @@ public class QuestController : MonoBehaviour
     /// <summary>
     /// Weighted pick: with chances 1 and 3, a roll in [0,1] picks the first and (1,4] the second.
     /// </summary>
-    public QuestPoint SearchItem()
+    public QuestPoint SearchQuest()
     {
-        QuestPoint item = null;
+        QuestPoint quest = null;
 
         float sumChance = 0;
-        float rnd;
+        float roll;
         float currChance = 0;
 
         for (int i = 0; i < questsList.Count; i++)
@@ -121,20 +121,20 @@ public class QuestController : MonoBehaviour
             sumChance += questsList[i].chance;
         }
 
-        rnd = Random.Range(0f, sumChance);
+        roll = Random.Range(0f, sumChance);
 
         for (int i = 0; i < questsList.Count; i++)
         {
-            if (questsList[i].chance > 0 && rnd <= currChance + questsList[i].chance)
+            if (questsList[i].chance > 0 && roll <= currChance + questsList[i].chance)
             {
-                item = questsList[i].questPoint;
+                quest = questsList[i].questPoint;
                 break;
             }
 
             currChance += questsList[i].chance;
         }
 
-        return item;
+        return quest;
     }
 
     [System.Serializable]

@@ -68,19 +68,19 @@ public class StoryMission : MonoBehaviour
                 if (Inventory.instance.CheckMaxAllies())
                 {
                     CheckDrop();
-                    int Dif = 0;
+                    int levelDif = 0;
                     if (dynamicDif)
                     {
                         // With dynamic difficulty the level is an offset: player level 10 and
                         // level 2 give difficulty 12.
-                        Dif = PlayerStats.instance.playerChar.level + level;
+                        levelDif = PlayerStats.instance.playerChar.level + level;
                     }
                     else
                     {
-                        Dif = level;
+                        levelDif = level;
                     }
                     Battle.instance.battleMission = this;
-                    Battle.instance.PrepareBattle(missionEnemies, Battle.BattleType.MultiTarget, Dif, addDif, false);
+                    Battle.instance.PrepareBattle(missionEnemies, Battle.BattleType.MultiTarget, levelDif, addDif, false);
                 }
                 else
                 {

@@ -48,26 +48,26 @@ public class StoryPart : MonoBehaviour
 
     public void SaveMission()
     {
-        int currMission = 0;
+        int completed = 0;
         for (int i = 0; i < missions.Count; i++)
         {
             if (missions[i].missionComplite)
             {
-                currMission++;
+                completed++;
             }
         }
         // Only a count is saved, so load assumes missions were cleared in list order.
-        PlayerPrefs.SetInt(storyPartID+"prog", currMission);
+        PlayerPrefs.SetInt(storyPartID+"prog", completed);
     }
 
     public void LoadMission()
     {
-        int MissionProgress = PlayerPrefs.GetInt(storyPartID + "prog");
+        int missionProgress = PlayerPrefs.GetInt(storyPartID + "prog");
         for (int i = 0; i < missions.Count; i++)
         {
             // Loading only sets flags, never clears them, so a lower saved value leaves earlier
             // completions in place.
-            if(MissionProgress > i)
+            if(missionProgress > i)
             {
                 missions[i].missionComplite = true;
             }
