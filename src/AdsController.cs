@@ -117,7 +117,7 @@ public class AdsController : MonoBehaviour
             zone = null;
 
         ShowOptions options = new ShowOptions();
-        options.resultCallback = AdCallbackhandler;
+        options.resultCallback = AdCallbackHandler;
         
         if (Advertisement.IsReady(zone))
         {
@@ -129,7 +129,7 @@ public class AdsController : MonoBehaviour
     /// <summary>
     /// Only a finished view counts. Skipped and failed views give no progress and no reward.
     /// </summary>
-    void AdCallbackhandler(ShowResult result)
+    void AdCallbackHandler(ShowResult result)
     {
         switch (result)
         {

@@ -155,9 +155,9 @@ public class AdsRewardUI : MonoBehaviour
         }
     }
 
-    public void OpenGetReward(QuestPoint.Price succesWatchReward)
+    public void OpenGetReward(QuestPoint.Price successWatchReward)
     {
-        lastWatchReward = succesWatchReward;
+        lastWatchReward = successWatchReward;
         Refresh();
         // Pays the per-video reward straight away. Tier rewards are paid separately through
         // PickUpReward.

@@ -51,18 +51,18 @@ public class AssistentUI : MonoBehaviour
     /// </summary>
     public Sprite FindAssistentImage(AssistentImage.ImageName needAssistent)
     {
-        Sprite assImage = null;
+        Sprite foundSprite = null;
 
         for (int i = 0; i < assistentImages.Count; i++)
         {
             if(assistentImages[i].imageName == needAssistent)
             {
-                assImage = assistentImages[i].sprite;
+                foundSprite = assistentImages[i].sprite;
                 break;
             }
         }
 
-        return assImage;
+        return foundSprite;
     }
 
     /// <summary>
@@ -150,10 +150,10 @@ public class AssistentUI : MonoBehaviour
             // Reset so a click during typing completes the text instead of advancing.
             showingText = false;
 
-            string messa = LangController.instance.GetText(messages[0].messageText);
+            string text = LangController.instance.GetText(messages[0].messageText);
 
             // Typing speed is 0.01 seconds per character, so 200 characters take 2 seconds.
-            textPlace.DOText(messa, messa.Length * 0.01f, true).OnComplete(() => { ChangeShowing() ; });
+            textPlace.DOText(text, text.Length * 0.01f, true).OnComplete(() => { ChangeShowing() ; });
             textPlace.DOFade(1, 0.1f);
         }
     }

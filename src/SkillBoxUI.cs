@@ -60,7 +60,7 @@ public class SkillBoxUI : MonoBehaviour
     /// </summary>
     public void ShowPanel(bool showInfo)
     {
-        if (showInfo == false)
+        if (!showInfo)
         {
             BuyPanel.SetActive(true);
             InfoPanel.SetActive(false);

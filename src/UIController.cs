@@ -129,9 +129,9 @@ public class UIController : MonoBehaviour
         itemUIs.Clear();
         for (int i = 0; i < Inventory.instance.items.Count; i++)
         {
-            ItemUI item = Instantiate(itemUIPrefab, inventoryAncor);
-            itemUIs.Add(item);
-            item.LoadUI(Inventory.instance.items[i], ItemUI.OpenType.Inventory);
+            ItemUI itemUI = Instantiate(itemUIPrefab, inventoryAncor);
+            itemUIs.Add(itemUI);
+            itemUI.LoadUI(Inventory.instance.items[i], ItemUI.OpenType.Inventory);
         }
         itemsCount.text = Inventory.instance.items.Count + "/" + Inventory.instance.maxItems;
     }
@@ -166,7 +166,7 @@ public class UIController : MonoBehaviour
             lastOpenedWindow.SetActive(false);
             // The speed inventory is never recorded as lastOpenedWindow, so it is closed here
             // alongside whatever window was tracked.
-            if (speedChangeWindow.activeSelf == true)
+            if (speedChangeWindow.activeSelf)
             {
                 CloseSpeedInventory();
             }
@@ -218,44 +218,44 @@ public class UIController : MonoBehaviour
 
     public void ChangeDoubleExp(float count)
     {
-        // count is in seconds. Each field is padded to two digits, and t.Hours only runs from 0 to
-        // 23, so whole days are dropped. For example, 90061 s shows "01:01:01". Zero or negative
+        // count is in seconds. Each field is padded to two digits, and time.Hours only runs from 0
+        // to 23, so whole days are dropped. For example, 90061 s shows "01:01:01". Zero or negative
         // hides the badge instead.
-        TimeSpan t = TimeSpan.FromSeconds(count);
+        TimeSpan time = TimeSpan.FromSeconds(count);
         string hours;
-        if (t.Hours >= 10)
+        if (time.Hours >= 10)
         {
-            hours = t.Hours.ToString();
+            hours = time.Hours.ToString();
         }
         else
         {
-            hours = "0" + t.Hours.ToString();
+            hours = "0" + time.Hours.ToString();
         }
 
         string minutes;
-        if (t.Minutes >= 10)
+        if (time.Minutes >= 10)
         {
-            minutes = t.Minutes.ToString();
+            minutes = time.Minutes.ToString();
         }
         else
         {
-            minutes = "0" + t.Minutes.ToString();
+            minutes = "0" + time.Minutes.ToString();
         }
 
         string seconds;
-        if (t.Seconds >= 10)
+        if (time.Seconds >= 10)
         {
-            seconds = t.Seconds.ToString();
+            seconds = time.Seconds.ToString();
         }
         else
         {
-            seconds = "0" + t.Seconds.ToString();
+            seconds = "0" + time.Seconds.ToString();
         }
 
 
         if (count > 0)
         {
-            if(doubleExpObj.activeSelf == false)
+            if(!doubleExpObj.activeSelf)
             {
                 doubleExpObj.SetActive(true);
             }
@@ -263,7 +263,7 @@ public class UIController : MonoBehaviour
         }
         else
         {
-            if (doubleExpObj.activeSelf == true)
+            if (doubleExpObj.activeSelf)
             {
                 doubleExpObj.SetActive(false);
             }
@@ -273,41 +273,41 @@ public class UIController : MonoBehaviour
     public void ChangeDoubleMoney(float count)
     {
         // Same formatting and hiding rules as ChangeDoubleExp, applied to the money bonus badge.
-        TimeSpan t = TimeSpan.FromSeconds(count);
+        TimeSpan time = TimeSpan.FromSeconds(count);
         string hours;
-        if (t.Hours >= 10)
+        if (time.Hours >= 10)
         {
-            hours = t.Hours.ToString();
+            hours = time.Hours.ToString();
         }
         else
         {
-            hours = "0" + t.Hours.ToString();
+            hours = "0" + time.Hours.ToString();
         }
 
         string minutes;
-        if (t.Minutes >= 10)
+        if (time.Minutes >= 10)
         {
-            minutes = t.Minutes.ToString();
+            minutes = time.Minutes.ToString();
         }
         else
         {
-            minutes = "0" + t.Minutes.ToString();
+            minutes = "0" + time.Minutes.ToString();
         }
 
         string seconds;
-        if (t.Seconds >= 10)
+        if (time.Seconds >= 10)
         {
-            seconds = t.Seconds.ToString();
+            seconds = time.Seconds.ToString();
         }
         else
         {
-            seconds = "0" + t.Seconds.ToString();
+            seconds = "0" + time.Seconds.ToString();
         }
 
 
         if (count > 0)
         {
-            if (doubleMoneyObj.activeSelf == false)
+            if (!doubleMoneyObj.activeSelf)
             {
                 doubleMoneyObj.SetActive(true);
             }
@@ -315,7 +315,7 @@ public class UIController : MonoBehaviour
         }
         else
         {
-            if (doubleMoneyObj.activeSelf == true)
+            if (doubleMoneyObj.activeSelf)
             {
                 doubleMoneyObj.SetActive(false);
             }
@@ -338,7 +338,7 @@ public class UIController : MonoBehaviour
         {
             case "Item":
                 {
-                    if (characterControlPanel.activeSelf == false)
+                    if (!characterControlPanel.activeSelf)
                     {
                         alertCharMain.SetActive(true);
                     }
@@ -347,7 +347,7 @@ public class UIController : MonoBehaviour
                 }
             case "Ally":
                 {
-                    if (characterControlPanel.activeSelf == false)
+                    if (!characterControlPanel.activeSelf)
                     {
                         alertCharMain.SetActive(true);
                     }
@@ -356,7 +356,7 @@ public class UIController : MonoBehaviour
                 }
             case "Quest":
                 {
-                    if (questControlPanel.activeSelf == false)
+                    if (!questControlPanel.activeSelf)
                     {
                         alertQuestMain.SetActive(true);
                     }
@@ -437,9 +437,9 @@ public class UIController : MonoBehaviour
         speedInventoryUIs.Clear();
         for (int i = 0; i < Inventory.instance.items.Count; i++)
         {
-            ItemUI item = Instantiate(itemUIPrefab, speedChangeAncor);
-            speedInventoryUIs.Add(item);
-            item.LoadUI(Inventory.instance.items[i], ItemUI.OpenType.FastEquip);
+            ItemUI itemUI = Instantiate(itemUIPrefab, speedChangeAncor);
+            speedInventoryUIs.Add(itemUI);
+            itemUI.LoadUI(Inventory.instance.items[i], ItemUI.OpenType.FastEquip);
         }
         // Rebuilds the stats panel so it reflects a quick equip made from this window.
         GetPlayerStats();
@@ -553,7 +553,7 @@ public class UIController : MonoBehaviour
             attackButtons.Add(attackButton);
             // In auto fight the target is attacked and removed in the same call that created it,
             // so it never stays on screen.
-            if(Battle.instance.autoFight == true)
+            if(Battle.instance.autoFight)
             {
                 Battle.instance.AttackButton(attackButton.transform.position);
                 DeleteAttackButton(attackButton);
@@ -561,12 +561,12 @@ public class UIController : MonoBehaviour
         }
     }
 
-    public void DeleteAttackButton(Button but)
+    public void DeleteAttackButton(Button button)
     {
-        attackButtons.Remove(but);
+        attackButtons.Remove(button);
         // Stores the local position, not the world one, before the object is destroyed.
-        Battle.instance.lastDamagePos = but.GetComponent<RectTransform>().localPosition;
-        Destroy(but.gameObject);
+        Battle.instance.lastDamagePos = button.GetComponent<RectTransform>().localPosition;
+        Destroy(button.gameObject);
     }
 
     public void DeleteAllAttackButtons()
@@ -594,7 +594,7 @@ public class UIController : MonoBehaviour
             // Cost is (stars + 1) * (rare * rare + 1) * 750. For stars 2 and rare 3 this is 3 * 10
             // * 750 = 22500. At 6 stars or more the upgrade button is hidden and the cost text
             // keeps its old value.
-            evolutionCostText.text = (evolutionAlly.currAlly.stars + 1) * (evolutionAlly.currAlly.rare * evolutionAlly.currAlly.rare + 1) * 750 + "";
+            evolutionCostText.text = ((evolutionAlly.currAlly.stars + 1) * (evolutionAlly.currAlly.rare * evolutionAlly.currAlly.rare + 1) * 750).ToString();
         }
         else
         {
@@ -693,12 +693,12 @@ public class UIController : MonoBehaviour
     public void OpenPauseMenu()
     {
         // Opens only when no other window or battle has set isOpen.
-        if(isOpen == false)
+        if(!isOpen)
         {
             // Slows time to 5% rather than stopping it. ClosePauseMenu always restores it to 1.
             Time.timeScale = 0.05f;
             pauseWindow.SetActive(true);
-            if(PlayerStats.instance.enableMusic == true)
+            if(PlayerStats.instance.enableMusic)
             {
                 musicButtonText.text = LangController.instance.GetText("musicOn");
             }
@@ -707,7 +707,7 @@ public class UIController : MonoBehaviour
                 musicButtonText.text = LangController.instance.GetText("musicOff");
             }
 
-            if (PlayerStats.instance.enableEffects == true)
+            if (PlayerStats.instance.enableEffects)
             {
                 effectsButtonText.text = LangController.instance.GetText("effectsOn");
             }
@@ -737,7 +737,7 @@ public class UIController : MonoBehaviour
     {
         // The flag is toggled first, and the player is then started or stopped to match it.
         PlayerStats.instance.enableMusic = !PlayerStats.instance.enableMusic;
-        if (PlayerStats.instance.enableMusic == true)
+        if (PlayerStats.instance.enableMusic)
         {
             AudioController.instance.Play();
             musicButtonText.text = LangController.instance.GetText("musicOn");
@@ -752,7 +752,7 @@ public class UIController : MonoBehaviour
     public void ChangeEffects()
     {
         PlayerStats.instance.enableEffects = !PlayerStats.instance.enableEffects;
-        if (PlayerStats.instance.enableEffects == true)
+        if (PlayerStats.instance.enableEffects)
         {
            effectsButtonText.text = LangController.instance.GetText("effectsOn");
         }
